@@ -1,0 +1,198 @@
+using tormeRia.Models;
+using System;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+
+
+
+namespace tormeRia.Areas.CP.Controllers
+{
+    public class FAQsController : BaseController
+    {
+        // GET: CP/FAQs
+        public ActionResult Index(int len=10, string q="" , int PageId = 1)
+        {
+            // With the default empty q, Contains matches every row whose question or answer is
+            // non-null.
+            var s = db.FAQs.Where(x => x.question.Contains(q) || x.answer.Contains(q) ).OrderByDescending(x => x.id).Count();
+            var x_len = len;
+            var totalPagesCount = (int)Math.Ceiling((double)((float)s / (float)x_len));
+            if (PageId < 1 || PageId > totalPagesCount)
+            {
+                PageId = 1;
+            }
+            var skip = x_len * (PageId - 1);
+            ViewBag.PageId = PageId;
+            ViewBag.PageCount = totalPagesCount;
+            ViewBag.BaseURL = "/CP/FAQs/?q=" + q;
+            var data = db.FAQs.Where(x => x.question.Contains(q) || x.answer.Contains(q)).OrderByDescending(x => x.id).Skip(skip).Take(len);
+            // A len of 0 drops Skip and Take and lists every match; the page count above divides
+            // by zero in that case.
+            if (len == 0)
+                data = db.FAQs.Where(x => x.question.Contains(q) || x.answer.Contains(q)).OrderByDescending(x => x.id);
+            ViewBag.q = q;
+            return View(data.ToList());
+        }
+
+        public ActionResult Edit(int id)
+        {
+            var faq = db.FAQs.Where(w => w.id == id).FirstOrDefault();
+            return View(faq);
+        }
+
+        [HttpPost]
+        public ActionResult Edit( FAQs s,string is_public1 = "")
+        {
+            try
+            {
+                FAQs itemFromDB = db.FAQs.Where(x => x.id == s.id).FirstOrDefault();
+                if (itemFromDB != null)
+                {
+                    
+                    itemFromDB.answer = s.answer;
+                    itemFromDB.question = s.question;
+                    // Saving an edit always marks the FAQ active, whatever its state was.
+                    itemFromDB.active = true;
+                    // A checked checkbox posts "on"; an unchecked one posts nothing, leaving the
+                    // default empty string and so false.
+                    if (is_public1.Contains("on"))
+                        itemFromDB.is_public = true;
+                    else
+                    itemFromDB.is_public = false;
+
+
+                }
+                else
+                {
+                    TempData["msg"] = "e: Error Data";
+                   
+
+                }
+                db.SaveChanges();
+                // Runs after the save even when no row was found; the catch then reports the error
+                // message instead of the not-found one.
+                if (itemFromDB.auther_id != null)
+                {
+                    var auther = db.authers.Where(w => w.id == itemFromDB.auther_id).FirstOrDefault();
+                    // The push goes out before the notification row is stored, so a failed store
+                    // still leaves the author notified.
+                    SendNotification(auther.id, auther.fcm_token, auther.device_type, "ask", itemFromDB.id.ToString(), "FAQ Reply", itemFromDB.answer, "");
+                    Notifications notifications = new Notifications();
+                    notifications.action = "ask";
+                    notifications.action_id = itemFromDB.id;
+                    notifications.auther_id = auther.id;
+                    notifications.earning = "";
+                    notifications.is_read = false;
+                    notifications.price = 0;
+                    notifications.is_delete = false;
+                    notifications.sku = "";
+                    notifications.title = itemFromDB.question;
+                    notifications.order_number = "";
+                    notifications.message = itemFromDB.answer;
+                    notifications.date = dt;
+                    db.Notifications.Add(notifications);
+                    db.SaveChanges();
+                }
+                // Each change adds one log row naming the admin, table, action and client IP.
+                db.Logs.Add(new Logs { AdminID = AdminId, TableName = "FAQs", Action = "Edit", TransitionAt = dt, IP = ipAddress });
+                db.SaveChanges();
+                TempData["msg"] = "s: Data Saved Successfully";
+                
+            }
+            catch
+            {
+                TempData["msg"] = "e: Error Occrs , Try again ,Please ";
+               
+
+            }
+            return RedirectToAction("Index", "FAQs");
+        }
+        [HttpPost]
+        public ActionResult Add(string ques,string ans)
+        {
+            try
+            {
+                // Only an active FAQ with the same question blocks the add; an inactive duplicate
+                // does not.
+                FAQs itemFromDB = db.FAQs.Where(x => x.question.Equals(ques) && x.active == true).FirstOrDefault();
+                
+                FAQs fAQs = new FAQs();
+                if (itemFromDB is null)
+                {
+                   
+                    fAQs.question = ques;
+                    fAQs.answer = ans;
+                    fAQs.date = dt;
+                    // New FAQs start inactive and private with no author, so they stay off public
+                    // lists until toggled.
+                    fAQs.active = false;
+                    fAQs.auther_id = null;
+                    fAQs.is_public = false;
+                    fAQs.inserted_id = admin1.ID;
+                    db.FAQs.Add(fAQs);
+                    db.SaveChanges();
+
+                }
+                else
+                {
+                    TempData["msg"] = "e: Error Data";
+                 
+                  
+                }
+                db.Logs.Add(new Logs { AdminID = AdminId, TableName = "FAQs", Action = "Edit", TransitionAt = dt, IP = ipAddress });
+                db.SaveChanges();
+                // Set after the duplicate branch too, so the success message replaces the error
+                // for a blocked add.
+                TempData["msg"] = "s: Data Saved Successfully";
+            }
+            catch
+            {
+                TempData["msg"] = "e: Error Occurs , Try again ,Please ";
+
+            }
+            return RedirectToAction("Index", "FAQs");
+        }
+       
+        public ActionResult Active(int? id)
+        {
+            if (id == null)
+            {
+                TempData["msg"] = "e: Error Link";
+               
+                return RedirectToAction("index", "FAQs");
+            }
+            var itemFromDB = db.FAQs.Where(e => e.id == id).FirstOrDefault();
+           
+            // Flips active each call; a null active stays null.
+            itemFromDB.active = itemFromDB.active!=null? (!itemFromDB.active): default;
+            db.Logs.Add(new Logs { AdminID = AdminId, TableName = "FAQs", Action = "Delete", TransitionAt = dt, IP = ipAddress });
+            db.SaveChanges();
+            TempData["msg"] =  "s: Question Activated Successfully";
+           
+            return RedirectToAction("index", "FAQs");
+        }
+       public ActionResult Public(int? id)
+        {
+            if (id == null)
+            {
+                TempData["msg"] = "e: Error Link";
+
+                return RedirectToAction("index", "FAQs");
+            }
+            var itemFromDB = db.FAQs.Where(e => e.id == id).FirstOrDefault();
+
+            // Flips both public and active together, so publishing an active FAQ also deactivates
+            // it.
+            itemFromDB.is_public = itemFromDB.is_public != null ? (!itemFromDB.is_public) : default;
+            itemFromDB.active = itemFromDB.active != null ? (!itemFromDB.active) : default;
+
+
+            db.Logs.Add(new Logs { AdminID = AdminId, TableName = "FAQs", Action = "Delete", TransitionAt = dt, IP = ipAddress });
+            db.SaveChanges();
+            TempData["msg"] = "s: Question Changed Successfully";
+
+            return RedirectToAction("index", "FAQs");
+        }
+    }
+}

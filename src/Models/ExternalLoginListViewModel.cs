@@ -1,0 +1,12 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace tormeRia.Models
+{
+    /// <summary>
+    /// Carries the page to return to after an external login.
+    /// </summary>
+    public class ExternalLoginListViewModel
+    {
+        public string ReturnUrl { get; set; }
+    }
+}
