@@ -10,3 +10,17 @@ namespace tormeRia.Models
         public string ReturnUrl { get; set; }
     }
 }
+
+namespace tormeRia.Models
+{
+    public class LoginViewModel
+    {
+        [Required]
+        [EmailAddress]
+        public string Email { get; set; }
+
+        [Required]
+        [DataType(DataType.Password)]
+        public string Password { get; set; }
+    }
+}

@@ -463,4 +463,259 @@ public class cronLog
 
 }
 
+/// <summary>
+/// One sold book line, tied to its author through auther_id.
+/// </summary>
+public class Orders
+{
+
+    public int id { get; set; }
+
+    public string order_number { get; set; }
+
+    public string sku { get; set; }
+
+    public string product { get; set; }
+
+    public Nullable<double> quantity_ordered { get; set; }
+
+    public Nullable<double> quantity_shipped { get; set; }
+
+    public Nullable<double> quantity_returned { get; set; }
+
+    public Nullable<double> net_shipped { get; set; }
+
+    public Nullable<double> total_price { get; set; }
+
+    public Nullable<double> total_cost { get; set; }
+
+    public Nullable<System.DateTime> date_created { get; set; }
+
+    public Nullable<System.DateTime> order_date { get; set; }
+
+    public Nullable<System.DateTime> date { get; set; }
+
+    public string date_shipped { get; set; }
+
+    public string Name { get; set; }
+
+    public string company { get; set; }
+
+    public string comments { get; set; }
+
+    public string local_sort_text1 { get; set; }
+
+    public Nullable<bool> cancelled { get; set; }
+
+    public Nullable<bool> is_delete { get; set; }
+
+    public Nullable<int> auther_id { get; set; }
+
+}
+
+/// <summary>
+/// An imported order line whose book was not found.
+/// </summary>
+public class Temp_Orders
+{
+
+    public int id { get; set; }
+
+    public string order_number { get; set; }
+
+    public string sku { get; set; }
+
+    public string product { get; set; }
+
+    public string category { get; set; }
+
+    public string Name { get; set; }
+
+    public string local_sort_text1 { get; set; }
+
+    public Nullable<double> quantity_ordered { get; set; }
+
+    public Nullable<double> total_price { get; set; }
+
+    public Nullable<System.DateTime> date_created { get; set; }
+
+    public Nullable<System.DateTime> order_date { get; set; }
+
+    public Nullable<System.DateTime> date { get; set; }
+
+    public Nullable<bool> is_delete { get; set; }
+
+}
+
+public class Notifications
+{
+
+    public long id { get; set; }
+
+    public string title { get; set; }
+
+    public string message { get; set; }
+
+    public string action { get; set; }
+
+    public int action_id { get; set; }
+
+    public Nullable<int> auther_id { get; set; }
+
+    public string earning { get; set; }
+
+    public Nullable<double> price { get; set; }
+
+    public string sku { get; set; }
+
+    public string order_number { get; set; }
+
+    public Nullable<bool> is_read { get; set; }
+
+    public Nullable<bool> is_delete { get; set; }
+
+    public Nullable<System.DateTime> date { get; set; }
+
+}
+
+/// <summary>
+/// A CP section an admin may be given.
+/// </summary>
+public class Links
+{
+
+    public Links()
+    {
+
+        this.admin = new HashSet<admin>();
+
+    }
+
+
+    public int ID { get; set; }
+
+    public string Name { get; set; }
+
+    public string Url { get; set; }
+
+    public Nullable<bool> Show { get; set; }
+
+
+
+    public virtual ICollection<admin> admin { get; set; }
+
+}
+
+/// <summary>
+/// date_from and date_to are "-MM-dd" texts that follow a year.
+/// </summary>
+public class Periods
+{
+
+    public int id { get; set; }
+
+    public string date_from { get; set; }
+
+    public string date_to { get; set; }
+
+}
+
+public class settings
+{
+
+    public int id { get; set; }
+
+    public string text { get; set; }
+
+    public string value { get; set; }
+
+}
+
+public class Subscribe
+{
+
+    public int id { get; set; }
+
+    public string email { get; set; }
+
+    public Nullable<System.DateTime> date { get; set; }
+
+    public Nullable<bool> is_delete { get; set; }
+
+}
+
+/// <summary>
+/// Sale types.
+/// </summary>
+public class scheme_1
+{
+
+    public int id { get; set; }
+
+    public string text { get; set; }
+
+}
+
+/// <summary>
+/// Earnings schemes.
+/// </summary>
+public class scheme_2
+{
+
+    public int id { get; set; }
+
+    public string text { get; set; }
+
+}
+
+public class Slider
+{
+
+    public int id { get; set; }
+
+    public string title { get; set; }
+
+    public string description { get; set; }
+
+    public string image { get; set; }
+
+    public Nullable<bool> is_delete { get; set; }
+
+}
+
+public class ShippingAddress
+{
+
+    public long Id { get; set; }
+
+    public Nullable<int> auther_id { get; set; }
+
+    public string ShippingFirstName { get; set; }
+
+    public string ShippingLastName { get; set; }
+
+    public string ShippingAddress1 { get; set; }
+
+    public string ShippingAddress2 { get; set; }
+
+    public string ShippingStreet { get; set; }
+
+    public string ShippingCity { get; set; }
+
+    public Nullable<int> ShippingCountry { get; set; }
+
+}
+
+/// <summary>
+/// The sign-in users' table, as the CP reads it.
+/// </summary>
+public class AspNetUsers
+{
+
+    public string Id { get; set; }
+
+    public string Email { get; set; }
+
+}
+
 }

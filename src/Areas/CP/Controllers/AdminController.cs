@@ -12,7 +12,6 @@ using System.Web.Hosting;
 using System.Web.Mvc;
 using tormeRia.Models;
 using Rotativa;
-using tormeRia.Migrations;
 using ClosedXML.Excel;
 
 namespace tormeRia.Areas.CP.Controllers
@@ -245,7 +244,7 @@ namespace tormeRia.Areas.CP.Controllers
 
                     if (!string.IsNullOrEmpty(a.Password))
                     {
-                        var resulte1 = await UserManager.ChangePasswordAsync(itemFromDB.AspNetUserId, itemFromDB.Password, a.Password);
+                        var resulte1 = await UserManager.ChangePasswordAsync(itemFromDB.AspNetUserId, decr(itemFromDB.Password), a.Password);
 
                         if (resulte1.Succeeded)
                         {

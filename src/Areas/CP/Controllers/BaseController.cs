@@ -156,7 +156,7 @@ namespace tormeRia.Areas.CP.Controllers
             if (deviceId != null && deviceId != "")
             {
 
-                var tRequest = WebRequest.Create("https://fcm.googleapis.com/fcm/send");
+                var tRequest = WebRequest.Create(System.Web.Configuration.WebConfigurationManager.AppSettings["FcmSendUrl"]);
                 tRequest.Method = "post";
                 tRequest.ContentType = "application/json";
 
@@ -247,7 +247,7 @@ namespace tormeRia.Areas.CP.Controllers
                 mail.AlternateViews.Add(AlternateView.CreateAlternateViewFromString(bdd, null, "text/html"));
 
                 SmtpClient smpt;
-                smpt = new SmtpClient("smtp.sendgrid.net", Convert.ToInt32(587));
+                smpt = new SmtpClient();
                 NetworkCredential NetworkCred;
                 NetworkCred = new NetworkCredential("apikey", sendGridApiKey);
                 smpt.Credentials = NetworkCred;
@@ -330,7 +330,7 @@ namespace tormeRia.Areas.CP.Controllers
             }
 
             SmtpClient smpt;
-            smpt = new SmtpClient("smtp.sendgrid.net", Convert.ToInt32(587));
+            smpt = new SmtpClient();
             NetworkCredential NetworkCred;
             NetworkCred = new NetworkCredential("apikey", sendGridApiKey);
             smpt.Credentials = NetworkCred;
@@ -356,7 +356,7 @@ namespace tormeRia.Areas.CP.Controllers
             }
 
             SmtpClient smpt;
-            smpt = new SmtpClient("smtp.sendgrid.net", Convert.ToInt32(587));
+            smpt = new SmtpClient();
             NetworkCredential NetworkCred;
             NetworkCred = new NetworkCredential("apikey", sendGridApiKey);
             smpt.Credentials = NetworkCred;

@@ -1,4 +1,3 @@
-using tormeRia.ExtensionsAndHelperClasses;
 using tormeRia.Models;
 using System;
 using System.Collections.Generic;

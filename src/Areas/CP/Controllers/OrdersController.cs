@@ -28,7 +28,7 @@ namespace tormeRia.Areas.CP.Controllers
             var List = r.ToList();
             ViewBag.PageId = PageId;
             ViewBag.PageCount = PageCount;
-            ViewBag.BaseURL = "/CP/Orders/?num=" + num + "&sku=" + sku + "&auther_id=" + auther_id + "&title=" + tit;
+            ViewBag.BaseURL = "/CP/Orders/?num=" + num + "&sku=" + sku + "&auther_id=" + auther_id + "&tit=" + tit;
             ViewBag.num = num;
             ViewBag.title = tit;
             ViewBag.sku = sku;

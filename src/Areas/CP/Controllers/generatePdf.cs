@@ -6,11 +6,8 @@ using System.Web.Mvc;
 using System.Web.UI;
 using Rotativa;
 using Rotativa.MVC;
-using tormeRia.Areas.CP.Models;
 using System.Web.UI.WebControls;
 using System.Data.Entity;
-using Spire.Pdf.General.Find;
-using tormeRia.Areas.CP.Models.Mapping;
 
 using System.Data.SqlClient;
 

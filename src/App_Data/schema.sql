@@ -1,0 +1,28 @@
+-- The CP's database (SQLite). run.sh applies this, then seed.sql, when App_Data/cp.db is missing.
+CREATE TABLE AspNetUsers (Id text PRIMARY KEY, Email text, UserName text, PasswordHash text, SecurityStamp text, LockoutEnabled bit NOT NULL DEFAULT 0, LockoutEndDateUtc datetime, AccessFailedCount int NOT NULL DEFAULT 0);
+CREATE TABLE admin (ID INTEGER PRIMARY KEY, Name text, Email text, Mobile text, Address text, Username text, Password text, UserType int, Date datetime, Active bit NOT NULL DEFAULT 1, UserIdAdd int, UserIdUpdate int, UserIdDelete int, IsDelete bit, AspNetUserId text);
+CREATE TABLE Links (ID INTEGER PRIMARY KEY, Name text, Url text, Show bit);
+CREATE TABLE AdminLinks (AdminID int NOT NULL, LinkID int NOT NULL, PRIMARY KEY (AdminID, LinkID));
+CREATE TABLE country (id INTEGER PRIMARY KEY, country_key text, iso text, country_en_name text, country_ar_name text, iso3 text, num_code text, visible_on_list bit);
+CREATE TABLE authers (id INTEGER PRIMARY KEY, name text, email text, password text, phone text, address text, country_id int, num_books int, image text, is_delete bit, date datetime, fcm_token text, device_token text, AspNetUserId text, inserted_user_id int, change_password int, date_finished_books_received text, address2 text, device_type text, contract_numb text, zip text, state text, city text, total_last_period REAL, is_reset bit, is_send_invite bit);
+CREATE TABLE book (id INTEGER PRIMARY KEY, imprint text, title text, sub_title text, bindings_due text, binding text, retail_price REAL, isbn13 text, additional_binding text, isbn13_for_additional_binding text, retail_price_usd_for_additonal_binding text, eisbn text, ebook_retail_price REAL, earnings_scheme text, unpaid_earnings_amount REAL, is_delete bit, inserted_user int, date datetime, auther_id int, image text, version text, date_finished_books_received text, Genre text, BookType_old text, BOOKPRICE_old text, E_bookPrice_old text);
+CREATE TABLE bookOld (id INTEGER PRIMARY KEY, imprint text, title text, sub_title text, bindings_due text, binding text, retail_price REAL, isbn13 text, additional_binding text, isbn13_for_additional_binding text, retail_price_usd_for_additonal_binding text, eisbn text, ebook_retail_price REAL, earnings_scheme text, unpaid_earnings_amount REAL, is_delete bit, inserted_user int, date datetime, auther_id int, image text, version text, date_finished_books_received text, Genre text, BookType_old text, BOOKPRICE_old text, E_bookPrice_old text);
+CREATE TABLE Orders (id INTEGER PRIMARY KEY, order_number text, sku text, product text, quantity_ordered REAL, quantity_shipped REAL, quantity_returned REAL, net_shipped REAL, total_price REAL, total_cost REAL, date_created datetime, order_date datetime, date datetime, date_shipped text, Name text, company text, comments text, local_sort_text1 text, cancelled bit, is_delete bit, auther_id int);
+CREATE TABLE Temp_Orders (id INTEGER PRIMARY KEY, order_number text, sku text, product text, category text, Name text, local_sort_text1 text, quantity_ordered REAL, total_price REAL, date_created datetime, order_date datetime, date datetime, is_delete bit);
+CREATE TABLE Periods (id INTEGER PRIMARY KEY, date_from text, date_to text);
+CREATE TABLE BookTotalForPeriod (id INTEGER PRIMARY KEY, period_id int, from_date datetime, to_date datetime, sku text, total_earnings REAL, is_reset bit);
+CREATE TABLE scheme_1 (id INTEGER PRIMARY KEY, text text);
+CREATE TABLE scheme_2 (id INTEGER PRIMARY KEY, text text);
+CREATE TABLE Earnings (id INTEGER PRIMARY KEY, id_scheme_1 int, id_scheme_2 int, value REAL, sku text);
+CREATE TABLE Notifications (id INTEGER PRIMARY KEY, title text, message text, action text, action_id int NOT NULL DEFAULT 0, auther_id int, earning text, price REAL, sku text, order_number text, is_read bit, is_delete bit, date datetime);
+CREATE TABLE Messages (id INTEGER PRIMARY KEY, auther_id int, message text, title text, date datetime, deleted bit, type int);
+CREATE TABLE FAQs (id INTEGER PRIMARY KEY, question text, auther_id int, answer text, inserted_id int, active bit, date datetime, is_read bit, is_public bit);
+CREATE TABLE Logs (ID INTEGER PRIMARY KEY, AdminID int NOT NULL, TableName text, Action text, TransitionAt datetime NOT NULL, IP text);
+CREATE TABLE settings (id INTEGER PRIMARY KEY, text text, value text);
+CREATE TABLE EmailTemplate (id INTEGER PRIMARY KEY, name text, is_delete bit, title text, msg text, type int);
+CREATE TABLE Slider (id INTEGER PRIMARY KEY, title text, description text, image text, is_delete bit);
+CREATE TABLE Subscribe (id INTEGER PRIMARY KEY, email text, date datetime, is_delete bit);
+CREATE TABLE Invoices (id INTEGER PRIMARY KEY, description text, period int, date datetime, is_delete bit, auther_id int, file_name text, date_from datetime, date_to datetime);
+CREATE TABLE cronLog (Id INTEGER PRIMARY KEY, error text, date datetime, cron text, email text, userId int);
+CREATE TABLE BillingAddress (Id INTEGER PRIMARY KEY, auther_id int, BillingFirstName text, BillingLastName text, BillingAddress1 text, BillingAddress2 text, BillingStreet text, BillingCity text, BillingState int, BillingCountry int, Status bit, Telephone text, Fax text);
+CREATE TABLE ShippingAddress (Id INTEGER PRIMARY KEY, auther_id int, ShippingFirstName text, ShippingLastName text, ShippingAddress1 text, ShippingAddress2 text, ShippingStreet text, ShippingCity text, ShippingCountry int);
