@@ -57,26 +57,34 @@ namespace CP.Tests
             return http.GetByteArrayAsync(Url + path).GetAwaiter().GetResult();
         }
 
-        /// <summary>Opens the page, then posts its form's fields (with its token, if it has one) to action.</summary>
+        /// <summary>Opens the page, then posts the fields (with the page's token, if it has one) to action.</summary>
         public string Post(string page, string action, params string[] fields)
         {
-            return Post(page, action, null, fields);
+            return Send(page, action, new FormUrlEncodedContent(Fields(page, fields)));
         }
 
-        public string Post(string page, string action, HttpContent file, params string[] fields)
+        /// <summary>The same as a multipart form with one file.</summary>
+        public string Upload(string page, string action, string name, string fileName, string type, byte[] data, params string[] fields)
+        {
+            var content = new MultipartFormDataContent();
+            foreach (var pair in Fields(page, fields)) content.Add(new StringContent(pair.Value), pair.Key);
+            var file = new ByteArrayContent(data);
+            file.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(type);
+            content.Add(file, name, fileName);
+            return Send(page, action, content);
+        }
+
+        List<KeyValuePair<string, string>> Fields(string page, string[] fields)
         {
             var token = Regex.Match(Get(page), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]*)\"");
             var pairs = new List<KeyValuePair<string, string>>();
             if (token.Success) pairs.Add(new KeyValuePair<string, string>("__RequestVerificationToken", token.Groups[1].Value));
             for (int i = 0; i < fields.Length; i += 2) pairs.Add(new KeyValuePair<string, string>(fields[i], fields[i + 1]));
-            HttpContent content = new FormUrlEncodedContent(pairs);
-            if (file != null)
-            {
-                var multipart = new MultipartFormDataContent();
-                foreach (var pair in pairs) multipart.Add(new StringContent(pair.Value), pair.Key);
-                multipart.Add(file, fields.Length > 0 ? "img" : "FileUpload", "upload");
-                content = multipart;
-            }
+            return pairs;
+        }
+
+        string Send(string page, string action, HttpContent content)
+        {
             var request = new HttpRequestMessage(HttpMethod.Post, Url + action) { Content = content };
             request.Headers.Referrer = new Uri(Url + page);
             return Send(request);
