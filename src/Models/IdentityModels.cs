@@ -20,6 +20,11 @@ namespace tormeRia.Models
 
     public class ApplicationDbContext : IdentityDbContext<ApplicationUser>
     {
+        static ApplicationDbContext()
+        {
+            System.Data.Entity.Database.SetInitializer<ApplicationDbContext>(null);
+        }
+
         public ApplicationDbContext()
             : base("NS_EllavioEntities", throwIfV1Schema: false)
         {

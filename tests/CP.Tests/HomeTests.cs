@@ -34,13 +34,14 @@ namespace CP.Tests
         public void SendMessagesOneAuthorOrAll()
         {
             var one = Site.Author("Messaged Author", Site.Unique("97809"));
+            Site.Sql("UPDATE authers SET device_type = NULL WHERE id = @p0", one);
             var site = Site.SignedIn();
             Assert.Contains("Messaged Author", site.Get("/CP/Home/Index"));
             var title = Site.Unique("Hello ");
             Assert.Equal("s: Send Successfully", Site.Msg(site.Post("/CP/Home/Index", "/CP/Home/send", "auth", one.ToString(), "title", title, "message", "Body")));
             Assert.Equal(1, Site.Count("SELECT count(*) FROM Messages WHERE auther_id = @p0 AND title = @p1", one, title));
             Assert.Equal(1, Site.Count("SELECT count(*) FROM Notifications WHERE auther_id = @p0 AND title = @p1 AND action = 'general'", one, title));
-            Assert.Contains(title, Site.Pushes);
+            Assert.Contains("\"badge\": 1, \"action\": \"general\", \"actionid\": \"" + one + "\"", Site.Pushes);
             var all = Site.Unique("All ");
             site.Post("/CP/Home/Index", "/CP/Home/send", "auth", "0", "title", all, "message", "Body");
             Assert.Equal(Site.Count("SELECT count(*) FROM authers WHERE is_delete = 0"), Site.Count("SELECT count(*) FROM Messages WHERE title = @p0", all));

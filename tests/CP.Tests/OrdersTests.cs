@@ -119,6 +119,7 @@ namespace CP.Tests
             Assert.Contains("Lookup Author&#39;s book", site.Get("/CP/Orders/getBooksList"));
             Assert.Contains("<select id=\"sku\" name=\"sku\">", site.Get("/CP/Orders/getBooksSKUPartial"));
             Assert.Equal("Lookup Author=Lookup Author's book", site.Get("/CP/Orders/getAuthor/" + isbn));
+            Assert.Contains("An error occurred while processing your request.", site.Get("/CP/Orders/Details/999999"));
         }
     }
 }

@@ -30,6 +30,10 @@ namespace CP.Tests
             site.Get("/CP/Home/SignOut");
             site.Get("/CP/Admin/Index");
             Assert.StartsWith("/Account/Login?ReturnUrl=", site.Location);
+            site = Site.SignedIn();
+            site.Get("/CP/Logs/gotologin");
+            site.Get("/CP/Home/dashboard");
+            Assert.StartsWith("/Account/Login?ReturnUrl=", site.Location);
         }
 
         [Fact]
