@@ -54,9 +54,11 @@ namespace CP.Tests
         public void ImportAddsMatchedRowsToOrdersAndTheRestToTempOrders()
         {
             var isbn = Site.Unique("97803");
+            var isbn2 = Site.Unique("97813");
             var unknown = Site.Unique("00000");
-            Site.Author("Import Author", isbn);
-            Site.Sql("INSERT INTO Earnings (id_scheme_1, id_scheme_2, value, sku) VALUES (1, 4, 10, @p0)", isbn);
+            var author = Site.Author("Import Author", isbn, "Other");
+            Site.Sql("INSERT INTO book (title, isbn13, earnings_scheme, is_delete, auther_id) VALUES ('Second', @p0, 'Other', 0, @p1)", isbn2, author);
+            Site.Sql("INSERT INTO Earnings (id_scheme_1, id_scheme_2, value, sku) VALUES (1, 5, 10, @p0), (1, 5, 10, @p1), (1, 5, 10, NULL)", isbn, isbn2);
             byte[] data;
             using (var book = new XLWorkbook())
             using (var stream = new MemoryStream())
@@ -65,7 +67,9 @@ namespace CP.Tests
                 sheet.Cell(1, 1).InsertData(new[]
                 {
                     new object[] { "Sale Type", "Invoice", "Date", "ISBN", "Title", "Qty", "Amt", "Customer" },
-                    new object[] { "Direct to Consumer", "X-1", "2025-08-01", isbn, "Known", 2, 30, "Shop" },
+                    new object[] { "Direct to Consumer", "X-1", "2025-08-01", isbn, "Known", 2, 50, "Shop" },
+                    new object[] { "Direct to Consumer", "X-3", "2025-08-03", isbn, "Known", 1, 20, "Shop" },
+                    new object[] { "Direct to Consumer", "X-4", "2025-08-04", isbn2, "Second", 1, 40, "Shop" },
                     new object[] { "Direct to Consumer", "X-2", "2025-08-02", unknown, "Unknown", 1, 15, "Shop" }
                 });
                 book.SaveAs(stream);
@@ -73,8 +77,12 @@ namespace CP.Tests
             }
             var site = Site.SignedIn();
             var page = site.Upload("/CP/Orders/Index", "/CP/Orders/Index2", "FileUpload", "orders.xlsx", "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", data);
-            Assert.Contains("Added 1 records from 2 records", page);
-            Assert.Equal(1, Site.Count("SELECT count(*) FROM Orders WHERE sku = @p0 AND order_number = 'X-1' AND total_price = 30", isbn));
+            Assert.Contains("Added 3 records from 4 records", page);
+            Assert.Equal(1, Site.Count("SELECT count(*) FROM Orders WHERE sku = @p0 AND order_number = 'X-1' AND total_price = 50", isbn));
+            Assert.Equal("2025-05-01 2025-10-31 7.0", Total(isbn, 2));
+            Assert.Equal("2025-05-01 2025-10-31 4.0", Total(isbn2, 2));
+            Assert.Equal(3, Site.Count("SELECT count(*) FROM Notifications WHERE auther_id = @p0 AND action = 'order'", author));
+            Assert.Equal(0, Site.Count("SELECT count(*) FROM Temp_Orders WHERE sku IN (@p0, @p1)", isbn, isbn2));
             Assert.Equal(1, Site.Count("SELECT count(*) FROM Temp_Orders WHERE sku = @p0 AND order_number = 'X-2'", unknown));
             Assert.Contains("Only Excel file format is allowed", site.Upload("/CP/Orders/Index", "/CP/Orders/Index2", "FileUpload", "a.txt", "text/plain", new byte[] { 65 }));
         }

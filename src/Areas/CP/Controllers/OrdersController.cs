@@ -359,7 +359,7 @@ namespace tormeRia.Areas.CP.Controllers
                                     int sc2_id = 0;
                                     if (sc2 != null) { sc2_id = sc2.id; }
 
-                                    var earning = db.Earnings.AsNoTracking().FirstOrDefault(er => er.id_scheme_1 == sc1_id && er.id_scheme_2 == sc2_id && er.sku == d.sku);
+                                    var earning = db.Earnings.FirstOrDefault(er => er.id_scheme_1 == sc1_id && er.id_scheme_2 == sc2_id && er.sku == d.sku);
 
                                     var val = db.Earnings.AsNoTracking().FirstOrDefault(df => df.id_scheme_1 == sc1_id && df.id_scheme_2 == sc2_id && df.sku == null);
                                     double? defaultValue = 0;
@@ -373,7 +373,7 @@ namespace tormeRia.Areas.CP.Controllers
                                     db.SaveChanges();
 
                                     int auttid = Convert.ToInt32(extFinder.auther_id);
-                                    var s = db.authers.AsNoTracking().Where(w => w.id == auttid).FirstOrDefault();
+                                    var s = db.authers.Where(w => w.id == auttid).FirstOrDefault();
                                     if (s != null)
                                     {
                                         SendNotification(auttid, s.fcm_token, s.device_type, "order", d.sku, "New Order", "A new book has been sold.\n Click “View Details” for more information.", "");
@@ -413,7 +413,7 @@ namespace tormeRia.Areas.CP.Controllers
                                     string dateto = db.Periods.FirstOrDefault(p => p.id == period).date_to;
                                     string start1 = y1 + dateFleft;
                                     string end2 = y2 + dateto;
-                                    var tr = db.BookTotalForPeriod.AsNoTracking().FirstOrDefault(bt => bt.sku == d.sku && bt.from_date <= d.order_date && bt.to_date >= d.order_date && bt.is_reset == false);
+                                    var tr = db.BookTotalForPeriod.FirstOrDefault(bt => bt.sku == d.sku && bt.from_date <= d.order_date && bt.to_date >= d.order_date && bt.is_reset == false);
                                     if (tr != null)
                                     {
                                         var updateTo = tr;
