@@ -13,11 +13,11 @@ namespace CP.Tests
             var id = Site.Sql("SELECT id FROM FAQs WHERE question = @p0", question);
             Assert.Equal("False False", Site.Sql("SELECT (CASE active WHEN 1 THEN 'True' ELSE 'False' END) || ' ' || (CASE is_public WHEN 1 THEN 'True' ELSE 'False' END) FROM FAQs WHERE id = @p0", id));
             Assert.Contains(question, site.Get("/CP/FAQs/Index?q=" + question.Substring(4)));
-            site.Get("/CP/FAQs/Active/" + id);
+            site.Post("/CP/FAQs/Index", "/CP/FAQs/Active/" + id);
             Assert.Equal(true, Site.Sql("SELECT active FROM FAQs WHERE id = @p0", id));
-            site.Get("/CP/FAQs/Public/" + id);
-            Assert.Equal("1 0", Site.Sql("SELECT is_public || ' ' || active FROM FAQs WHERE id = @p0", id));
-            Assert.Equal("e: Error Link", Site.Msg(site.Get("/CP/FAQs/Active")));
+            site.Post("/CP/FAQs/Index", "/CP/FAQs/Public/" + id);
+            Assert.Equal("1 1", Site.Sql("SELECT is_public || ' ' || active FROM FAQs WHERE id = @p0", id));
+            Assert.Equal("e: Error Link", Site.Msg(site.Post("/CP/FAQs/Index", "/CP/FAQs/Active")));
         }
 
         [Fact]
@@ -45,7 +45,7 @@ namespace CP.Tests
             Assert.Contains(question, site.Get("/CP/Subscribes/Edit/" + id));
             site.Post("/CP/Subscribes/Edit/" + id, "/CP/Subscribes/Edit", "id", id.ToString(), "question", question, "answer", "Changed");
             Assert.Equal("Changed", Site.Sql("SELECT answer FROM FAQs WHERE id = @p0", id));
-            site.Get("/CP/Subscribes/Active/" + id);
+            site.Post("/CP/FAQs/Index", "/CP/Subscribes/Active/" + id);
             Assert.Equal(true, Site.Sql("SELECT active FROM FAQs WHERE id = @p0", id));
         }
 
@@ -56,9 +56,9 @@ namespace CP.Tests
             var id = Site.Sql("INSERT INTO Subscribe (email, date, is_delete) VALUES (@p0, '2025-02-02 10:00:00', 0); SELECT last_insert_rowid();", email);
             var site = Site.SignedIn();
             Assert.Contains(email, site.Get("/CP/Subscribes/Index"));
-            Assert.Equal("s: Deleted Successfully", Site.Msg(site.Get("/CP/Subscribes/Delete/" + id)));
+            Assert.Equal("s: Deleted Successfully", Site.Msg(site.Post("/CP/Subscribes/Index", "/CP/Subscribes/Delete/" + id)));
             Assert.DoesNotContain(email, site.Get("/CP/Subscribes/Index"));
-            Assert.Equal("e: Error Link", Site.Msg(site.Get("/CP/Subscribes/Delete/999999")));
+            Assert.Equal("e: Error Link", Site.Msg(site.Post("/CP/Subscribes/Index", "/CP/Subscribes/Delete/999999")));
         }
     }
 }

@@ -24,8 +24,9 @@ namespace CP.Tests
             var site = Site.SignedIn();
             var table = Site.Unique("Table");
             Site.Sql("INSERT INTO Logs (AdminID, TableName, Action, TransitionAt, IP) VALUES (2, @p0, 'Edit', '2025-01-01 00:00:00', '127.0.0.1')", table);
+            site.Get("/CP/Logs/deleteAll");
             Assert.Contains(table, site.Get("/CP/Logs/Index?q=" + table));
-            Assert.Equal("s: Deleted Successfully", Site.Msg(site.Get("/CP/Logs/deleteAll")));
+            Assert.Equal("s: Deleted Successfully", Site.Msg(site.Post("/CP/Logs/Index", "/CP/Logs/deleteAll")));
             Assert.Equal("Delete All", Site.Sql("SELECT group_concat(Action) FROM Logs"));
         }
 
@@ -35,9 +36,11 @@ namespace CP.Tests
             var inside = Site.Unique("cron-in");
             var outside = Site.Unique("cron-out");
             Site.Sql("INSERT INTO cronLog (error, date, cron) VALUES ('none', '2025-03-10 08:00:00', @p0), ('none', '2024-03-10 08:00:00', @p1)", inside, outside);
-            var page = Site.SignedIn().Get("/CP/CronJob/Index?date1=2025-03-01&date3=2025-03-31&len=1000");
+            var site = Site.SignedIn();
+            var page = site.Get("/CP/CronJob/Index?date1=2025-03-01&date3=2025-03-31&len=1000");
             Assert.Contains(inside, page);
             Assert.DoesNotContain(outside, page);
+            Assert.Contains(outside, site.Get("/CP/CronJob/Index?len=1000"));
         }
     }
 }

@@ -21,10 +21,10 @@ namespace CP.Tests
             Assert.Contains(name, site.Get("/CP/Settings/Index"));
             site.Post("/CP/Settings/EditTemp/" + id, "/CP/Settings/EditTemp", "id", id.ToString(), "name", name, "title", "New subject", "msg", "<i>New</i>");
             Assert.Equal("New subject <i>New</i>", Site.Sql("SELECT title || ' ' || msg FROM EmailTemplate WHERE id = @p0", id));
-            site.Get("/CP/Settings/DeleteTemp/" + id);
+            site.Post("/CP/Settings/Index", "/CP/Settings/DeleteTemp/" + id);
             Assert.Equal(true, Site.Sql("SELECT is_delete FROM EmailTemplate WHERE id = @p0", id));
             Assert.DoesNotContain(name, site.Get("/CP/Settings/Index"));
-            Assert.Equal("e: Error Link", Site.Msg(site.Get("/CP/Settings/DeleteTemp/999999")));
+            Assert.Equal("e: Error Link", Site.Msg(site.Post("/CP/Settings/Index", "/CP/Settings/DeleteTemp/999999")));
         }
 
         [Fact]
@@ -52,6 +52,9 @@ namespace CP.Tests
             Assert.Contains("/Content/Images/Thumb/" + image, site.Get("/CP/Sliders/Index"));
             page = site.Upload("/CP/Sliders/Edit/" + id, "/CP/Sliders/Edit", "img", "a.txt", "text/plain", new byte[] { 65 }, "id", id.ToString(), "title", "T", "description", "D");
             Assert.Equal("e: Please Enter Correct Image", Site.Msg(page));
+            page = site.Upload("/CP/Sliders/Edit/" + id, "/CP/Sliders/Edit", "img", "logo.svg", "image/svg+xml", System.Text.Encoding.UTF8.GetBytes("<svg xmlns=\"http://www.w3.org/2000/svg\"/>"), "id", id.ToString(), "title", "T", "description", "D");
+            Assert.Equal("e: Please Enter Correct Image", Site.Msg(page));
+            Assert.Empty(Directory.GetFiles(Path.Combine(Site.SiteDir, "Content/Images/Original"), "*.svg"));
         }
     }
 }

@@ -10,9 +10,8 @@ namespace tormeRia.Areas.CP.Controllers
         // GET: CP/CronJob
         public ActionResult Index(DateTime? date1 = null, DateTime? date3 = null, int len = 20, int PageId = 1)
         {
-            // Rows with a null date always match; others need both bounds, so a missing date1 or
-            // date3 excludes every dated row.
-            var s = db.cronLog.Where(x => x.date == null || ( x.date >= date1 && x.date <= date3)).Count();
+            // Rows with a null date always match; a missing date1 or date3 leaves that side open.
+            var s = db.cronLog.Where(x => x.date == null || ((date1 == null || x.date >= date1) && (date3 == null || x.date <= date3))).Count();
             var x_len = len;
             // 45 rows at 20 per page gives 3 pages; zero rows gives 0 pages, so PageId falls back
             // to 1.
@@ -25,7 +24,7 @@ namespace tormeRia.Areas.CP.Controllers
             var skip = x_len * (PageId - 1);
             ViewBag.BaseURL = "/CP/CronJob/Index?date1=" + date1 + "&date3=" + date3;
 
-            var cronJob = db.cronLog.Where(x =>(x.date == null || x.date >= date1 && x.date <= date3)).OrderByDescending(x => x.Id).Skip(skip).Take(len).ToList();
+            var cronJob = db.cronLog.Where(x =>(x.date == null || (date1 == null || x.date >= date1) && (date3 == null || x.date <= date3))).OrderByDescending(x => x.Id).Skip(skip).Take(len).ToList();
             ViewBag.PageId = PageId;
             ViewBag.PageCount = totalPagesCount;
             ViewBag.cronJob = cronJob;

@@ -17,7 +17,7 @@ namespace tormeRia.Areas.CP.Controllers
             // non-null.
             var s = db.FAQs.Where(x => x.question.Contains(q) || x.answer.Contains(q) ).OrderByDescending(x => x.id).Count();
             var x_len = len;
-            var totalPagesCount = (int)Math.Ceiling((double)((float)s / (float)x_len));
+            var totalPagesCount = len == 0 ? 1 : (int)Math.Ceiling((double)((float)s / (float)x_len));
             if (PageId < 1 || PageId > totalPagesCount)
             {
                 PageId = 1;
@@ -27,8 +27,7 @@ namespace tormeRia.Areas.CP.Controllers
             ViewBag.PageCount = totalPagesCount;
             ViewBag.BaseURL = "/CP/FAQs/?q=" + q;
             var data = db.FAQs.Where(x => x.question.Contains(q) || x.answer.Contains(q)).OrderByDescending(x => x.id).Skip(skip).Take(len);
-            // A len of 0 drops Skip and Take and lists every match; the page count above divides
-            // by zero in that case.
+            // A len of 0 drops Skip and Take and lists every match on one page.
             if (len == 0)
                 data = db.FAQs.Where(x => x.question.Contains(q) || x.answer.Contains(q)).OrderByDescending(x => x.id);
             ViewBag.q = q;
@@ -42,6 +41,7 @@ namespace tormeRia.Areas.CP.Controllers
         }
 
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Edit( FAQs s,string is_public1 = "")
         {
             try
@@ -66,12 +66,10 @@ namespace tormeRia.Areas.CP.Controllers
                 else
                 {
                     TempData["msg"] = "e: Error Data";
-                   
+                    return RedirectToAction("Index", "FAQs");
 
                 }
                 db.SaveChanges();
-                // Runs after the save even when no row was found; the catch then reports the error
-                // message instead of the not-found one.
                 if (itemFromDB.auther_id != null)
                 {
                     var auther = db.authers.Where(w => w.id == itemFromDB.auther_id).FirstOrDefault();
@@ -109,6 +107,7 @@ namespace tormeRia.Areas.CP.Controllers
             return RedirectToAction("Index", "FAQs");
         }
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Add(string ques,string ans)
         {
             try
@@ -137,13 +136,11 @@ namespace tormeRia.Areas.CP.Controllers
                 else
                 {
                     TempData["msg"] = "e: Error Data";
-                 
+                    return RedirectToAction("Index", "FAQs");
                   
                 }
-                db.Logs.Add(new Logs { AdminID = AdminId, TableName = "FAQs", Action = "Edit", TransitionAt = dt, IP = ipAddress });
+                db.Logs.Add(new Logs { AdminID = AdminId, TableName = "FAQs", Action = "Add", TransitionAt = dt, IP = ipAddress });
                 db.SaveChanges();
-                // Set after the duplicate branch too, so the success message replaces the error
-                // for a blocked add.
                 TempData["msg"] = "s: Data Saved Successfully";
             }
             catch
@@ -154,41 +151,43 @@ namespace tormeRia.Areas.CP.Controllers
             return RedirectToAction("Index", "FAQs");
         }
        
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Active(int? id)
         {
-            if (id == null)
+            var itemFromDB = db.FAQs.Where(e => e.id == id).FirstOrDefault();
+            if (id == null || itemFromDB == null)
             {
                 TempData["msg"] = "e: Error Link";
                
                 return RedirectToAction("index", "FAQs");
             }
-            var itemFromDB = db.FAQs.Where(e => e.id == id).FirstOrDefault();
            
             // Flips active each call; a null active stays null.
             itemFromDB.active = itemFromDB.active!=null? (!itemFromDB.active): default;
-            db.Logs.Add(new Logs { AdminID = AdminId, TableName = "FAQs", Action = "Delete", TransitionAt = dt, IP = ipAddress });
+            db.Logs.Add(new Logs { AdminID = AdminId, TableName = "FAQs", Action = "Edit", TransitionAt = dt, IP = ipAddress });
             db.SaveChanges();
             TempData["msg"] =  "s: Question Activated Successfully";
            
             return RedirectToAction("index", "FAQs");
         }
+       [HttpPost]
+       [ValidateAntiForgeryToken]
        public ActionResult Public(int? id)
         {
-            if (id == null)
+            var itemFromDB = db.FAQs.Where(e => e.id == id).FirstOrDefault();
+            if (id == null || itemFromDB == null)
             {
                 TempData["msg"] = "e: Error Link";
 
                 return RedirectToAction("index", "FAQs");
             }
-            var itemFromDB = db.FAQs.Where(e => e.id == id).FirstOrDefault();
 
-            // Flips both public and active together, so publishing an active FAQ also deactivates
-            // it.
+            // Flips public only; active stays as it is.
             itemFromDB.is_public = itemFromDB.is_public != null ? (!itemFromDB.is_public) : default;
-            itemFromDB.active = itemFromDB.active != null ? (!itemFromDB.active) : default;
 
 
-            db.Logs.Add(new Logs { AdminID = AdminId, TableName = "FAQs", Action = "Delete", TransitionAt = dt, IP = ipAddress });
+            db.Logs.Add(new Logs { AdminID = AdminId, TableName = "FAQs", Action = "Edit", TransitionAt = dt, IP = ipAddress });
             db.SaveChanges();
             TempData["msg"] = "s: Question Changed Successfully";
 

@@ -26,6 +26,8 @@ namespace tormeRia.Areas.CP.Controllers
             return View(product);
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult deleteAll()
         {
 

@@ -54,6 +54,7 @@ namespace tormeRia.Areas.CP.Controllers
             return View(a);
         }
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Edit(settings s)
         {
             try
@@ -65,7 +66,7 @@ namespace tormeRia.Areas.CP.Controllers
 
                     a.value = s.value;
                 }
-                else { TempData["msg"] = "e: Error Data"; }
+                else { TempData["msg"] = "e: Error Data"; return RedirectToAction("index", "Settings"); }
 
                 db.Logs.Add(new Logs() { AdminID = AdminId, TableName = "Settings", Action = "Edit", TransitionAt = dt, IP = ipAddress });
                 db.SaveChanges();
@@ -75,7 +76,7 @@ namespace tormeRia.Areas.CP.Controllers
             {
                 TempData["msg"] = "e: Error Occrs , Try again ,Please ";
             }
-            return RedirectToAction("index", "Sliders");
+            return RedirectToAction("index", "Settings");
         }
         
         
@@ -90,6 +91,7 @@ namespace tormeRia.Areas.CP.Controllers
             return View(a);
         }
         [HttpPost]
+        [ValidateAntiForgeryToken]
         [ValidateInput(false)]
         public ActionResult EditTemp(EmailTemplate s)
         {
@@ -103,7 +105,7 @@ namespace tormeRia.Areas.CP.Controllers
                     a.title = s.title;
 
                 }
-                else { TempData["msg"] = "e: Error Data"; }
+                else { TempData["msg"] = "e: Error Data"; return RedirectToAction("index", "Settings"); }
 
                 db.Logs.Add(new Logs() { AdminID = AdminId, TableName = "Edit Template", Action = "Edit", TransitionAt = dt, IP = ipAddress });
                 db.SaveChanges();
@@ -113,20 +115,22 @@ namespace tormeRia.Areas.CP.Controllers
             {
                 TempData["msg"] = "e: Error Occrs , Try again ,Please ";
             }
-            return RedirectToAction("index", "Sliders");
+            return RedirectToAction("index", "Settings");
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteTemp(int? id)
         {
 
             if (id == null)
             {
                 TempData["msg"] = "e: Error Link ";
-                return RedirectToAction("Index", "Sliders");
+                return RedirectToAction("Index", "Settings");
             }
             if (db.EmailTemplate.Find(id) == null)
             {
                 TempData["msg"] = "e: Error Link";
-                return RedirectToAction("Index", "Sliders");
+                return RedirectToAction("Index", "Settings");
             }
 
             try
@@ -142,7 +146,7 @@ namespace tormeRia.Areas.CP.Controllers
             {
                 TempData["msg"] = "e: Error Occurs";
             }
-            return RedirectToAction("Index", "Sliders");
+            return RedirectToAction("Index", "Settings");
         }
 
 

@@ -25,6 +25,7 @@ namespace tormeRia.Areas.CP.Controllers
             return View(a);
         }
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Edit(Slider s, HttpPostedFileBase img)
         {
             try
@@ -39,7 +40,7 @@ namespace tormeRia.Areas.CP.Controllers
 
                     if (img != null)
                     {
-                        if (img.ContentType.Contains("image"))
+                        if (img.ContentType.Contains("image") && new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }.Contains(System.IO.Path.GetExtension(img.FileName).ToLower()))
                         {
                             s.image = Guid.NewGuid() + System.IO.Path.GetExtension(img.FileName);
                             img.SaveAs(Server.MapPath("/Content/Images/Original/" + s.image));
@@ -60,9 +61,9 @@ namespace tormeRia.Areas.CP.Controllers
                     }
 
                 }
-                else { TempData["msg"] = "e: Error Data"; }
+                else { TempData["msg"] = "e: Error Data"; return RedirectToAction("Index", "Sliders"); }
 
-                db.Logs.Add(new Logs() { AdminID = AdminId, TableName = "Settings", Action = "Edit", TransitionAt = dt, IP = ipAddress });
+                db.Logs.Add(new Logs() { AdminID = AdminId, TableName = "Sliders", Action = "Edit", TransitionAt = dt, IP = ipAddress });
                 db.SaveChanges();
                 TempData["msg"] = "s: Data Saved Successfully";
             }

@@ -35,6 +35,7 @@ namespace tormeRia.Areas.CP.Controllers
             return View(a);
         }
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Edit(FAQs s)
         {
             try
@@ -46,10 +47,10 @@ namespace tormeRia.Areas.CP.Controllers
 
                     a.question = s.question;
                 }
-                else { TempData["msg"] = "e: Error Data"; }
+                else { TempData["msg"] = "e: Error Data"; return RedirectToAction("Index", "FAQs"); }
                 
-                db.SaveChanges();
                 db.Logs.Add(new Logs() { AdminID = AdminId, TableName = "Questions", Action = "Edit", TransitionAt = dt, IP = ipAddress });
+                db.SaveChanges();
                 TempData["msg"] = "s: Data Saved Successfully";
             }
             catch
@@ -60,6 +61,7 @@ namespace tormeRia.Areas.CP.Controllers
         }
 
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Add(string ques, string ans)
         {
             try
@@ -78,9 +80,9 @@ namespace tormeRia.Areas.CP.Controllers
                     db.FAQs.Add(a);
                     db.SaveChanges();
                 }
-                else { TempData["msg"] = "e: Error Data"; }
+                else { TempData["msg"] = "e: Error Data"; return RedirectToAction("Index", "FAQs"); }
+                db.Logs.Add(new Logs() { AdminID = AdminId, TableName = "Questions", Action = "Add", TransitionAt = dt, IP = ipAddress });
                 db.SaveChanges();
-                db.Logs.Add(new Logs() { AdminID = AdminId, TableName = "Questions", Action = "Edit", TransitionAt = dt, IP = ipAddress });
                 TempData["msg"] = "s: Data Saved Successfully";
             }
             catch
@@ -89,20 +91,22 @@ namespace tormeRia.Areas.CP.Controllers
             }
             return RedirectToAction("Index", "FAQs");
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Active(int? id)
         {
 
-            if (id == null)
+            var m = db.FAQs.Where(e => e.id == id).FirstOrDefault();
+            if (id == null || m == null)
             {
                 TempData["msg"] = "e: Error Link";
                 return RedirectToAction("index", "FAQs");
             }
 
-            var m = db.FAQs.Where(e => e.id == id).FirstOrDefault();
             m.active = !m.active;
+            db.Logs.Add(new Logs() { AdminID = AdminId, TableName = "FAQs", Action = "Edit", TransitionAt = dt, IP = ipAddress });
             db.SaveChanges();
 
-            db.Logs.Add(new Logs() { AdminID = AdminId, TableName = "FAQs", Action = "Delete", TransitionAt = dt, IP = ipAddress });
             TempData["msg"] = "s: Question Activated Successfully";
             if (Request.UrlReferrer != null)
             {
@@ -110,6 +114,8 @@ namespace tormeRia.Areas.CP.Controllers
             }
             return RedirectToAction("index", "FAQs");
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Delete(int? id)
         {
             
