@@ -37,7 +37,10 @@ namespace CP.Tests
             var isbn = Site.Unique("97807");
             var id = Site.Author("Statement Author", isbn);
             Site.Sql("INSERT INTO BookTotalForPeriod (period_id, from_date, to_date, sku, total_earnings, is_reset) VALUES (2, '2025-05-01 00:00:00', '2025-10-31 00:00:00', @p0, 12.5, 0)", isbn);
-            var name = new Site().Get("/CP/pdf/buildPdf?autherId=" + id + "&userName=Statement%20Author");
+            var anonymous = new Site();
+            anonymous.Get("/CP/pdf/buildPdf?autherId=" + id + "&userName=Statement%20Author");
+            Assert.StartsWith("/Account/Login", anonymous.Location);
+            var name = Site.SignedIn().Get("/CP/pdf/buildPdf?autherId=" + id + "&userName=Statement%20Author");
             Assert.Equal("Statement_Author_" + id + ".pdf", name);
             var path = Path.Combine(Site.SiteDir, "Content/Images/Original", DateTime.UtcNow.Month + "_" + DateTime.UtcNow.Year, name);
             Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(path), 0, 4));

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using ClosedXML.Excel;
 using Xunit;
 
@@ -32,6 +33,11 @@ namespace CP.Tests
             Assert.Equal(3, Site.Count("SELECT count(*) FROM Notifications WHERE auther_id = @p0 AND action = 'order' AND sku = @p1", author, isbn));
             Assert.Contains("\"to\": \"token-" + isbn + "\"", Site.Pushes);
             Assert.Equal("e: Book Not Exists", Site.Msg(AddOrder(site, "no-such-isbn", "2025-07-15", "1", "N-4")));
+            var orphan = Site.Unique("97814");
+            Site.Sql("INSERT INTO book (title, isbn13, earnings_scheme, is_delete, auther_id) VALUES ('Orphan', @p0, 'Classic', 0, 999999)", orphan);
+            Site.Sql("INSERT INTO Earnings (id_scheme_1, id_scheme_2, value, sku) VALUES (1, 4, 10, @p0)", orphan);
+            Assert.Equal("s: Order Added Successfully", Site.Msg(AddOrder(site, orphan, "2025-07-15", "30", "N-5")));
+            Assert.Equal("2025-05-01 2025-10-31 3.0", Total(orphan, 2));
         }
 
         [Fact]
@@ -44,10 +50,12 @@ namespace CP.Tests
             AddOrder(site, isbn, "2025-06-01", "40", "D-1");
             AddOrder(site, isbn, "2025-06-02", "60", "D-2");
             var id = Site.Sql("SELECT id FROM Orders WHERE sku = @p0 AND order_number = 'D-1'", isbn);
-            Assert.Equal("s: Order Deleted Successfully", Site.Msg(site.Get("/CP/Orders/Delete/" + id)));
+            site.Get("/CP/Orders/Delete/" + id);
+            Assert.Equal(false, Site.Sql("SELECT is_delete FROM Orders WHERE id = @p0", id));
+            Assert.Equal("s: Order Deleted Successfully", Site.Msg(site.Post("/CP/Orders/Index", "/CP/Orders/Delete/" + id)));
             Assert.Equal(true, Site.Sql("SELECT is_delete FROM Orders WHERE id = @p0", id));
             Assert.Equal("2025-05-01 2025-10-31 6.0", Total(isbn, 2));
-            Assert.Equal("e: Error Link ", Site.Msg(site.Get("/CP/Orders/Delete")));
+            Assert.Equal("e: Error Link ", Site.Msg(site.Post("/CP/Orders/Index", "/CP/Orders/Delete")));
         }
 
         [Fact]
@@ -58,7 +66,7 @@ namespace CP.Tests
             var unknown = Site.Unique("00000");
             var author = Site.Author("Import Author", isbn, "Other");
             Site.Sql("INSERT INTO book (title, isbn13, earnings_scheme, is_delete, auther_id) VALUES ('Second', @p0, 'Other', 0, @p1)", isbn2, author);
-            Site.Sql("INSERT INTO Earnings (id_scheme_1, id_scheme_2, value, sku) VALUES (1, 5, 10, @p0), (1, 5, 10, @p1), (1, 5, 10, NULL)", isbn, isbn2);
+            Site.Sql("INSERT INTO Earnings (id_scheme_1, id_scheme_2, value, sku) VALUES (1, 5, 20, @p0), (1, 5, 10, NULL)", isbn);
             byte[] data;
             using (var book = new XLWorkbook())
             using (var stream = new MemoryStream())
@@ -79,8 +87,9 @@ namespace CP.Tests
             var page = site.Upload("/CP/Orders/Index", "/CP/Orders/Index2", "FileUpload", "orders.xlsx", "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", data);
             Assert.Contains("Added 3 records from 4 records", page);
             Assert.Equal(1, Site.Count("SELECT count(*) FROM Orders WHERE sku = @p0 AND order_number = 'X-1' AND total_price = 50", isbn));
-            Assert.Equal("2025-05-01 2025-10-31 7.0", Total(isbn, 2));
+            Assert.Equal("2025-05-01 2025-10-31 14.0", Total(isbn, 2));
             Assert.Equal("2025-05-01 2025-10-31 4.0", Total(isbn2, 2));
+            Assert.Equal(20.0, Site.Sql("SELECT value FROM Earnings WHERE sku = @p0", isbn));
             Assert.Equal(3, Site.Count("SELECT count(*) FROM Notifications WHERE auther_id = @p0 AND action = 'order'", author));
             Assert.Equal(0, Site.Count("SELECT count(*) FROM Temp_Orders WHERE sku IN (@p0, @p1)", isbn, isbn2));
             Assert.Equal(1, Site.Count("SELECT count(*) FROM Temp_Orders WHERE sku = @p0 AND order_number = 'X-2'", unknown));
@@ -91,10 +100,11 @@ namespace CP.Tests
         public void UnmatchedImportsAreListedAndExported()
         {
             var sku = Site.Unique("11111");
-            Site.Sql("INSERT INTO Temp_Orders (order_number, sku, product, Name, quantity_ordered, total_price, order_date, is_delete) VALUES ('T-1', @p0, 'Lost', 'x', 1, 9, '2025-01-02 00:00:00', 0)", sku);
+            Site.Sql("INSERT INTO Temp_Orders (order_number, sku, product, Name, quantity_ordered, total_price, order_date, is_delete) VALUES ('T-1', @p0, 'Lost', 'Shop', 1, 9, '2025-01-02 00:00:00', 0)", sku);
             var site = Site.SignedIn();
-            Assert.Contains(sku, site.Get("/CP/Orders/show2"));
-            using (var book = new XLWorkbook(new MemoryStream(site.Bytes("/CP/Orders/generate2"))))
+            var page = site.Get("/CP/Orders/show2");
+            Assert.Contains(sku, page);
+            using (var book = new XLWorkbook(new MemoryStream(site.Bytes(Regex.Match(page, "href=\"(/CP/Orders/generate2[^\"]*)\"").Groups[1].Value))))
             {
                 Assert.Equal("Sale Type", book.Worksheet(1).Cell(1, 1).GetString());
                 Assert.Contains(sku, book.Worksheet(1).Column(4).CellsUsed().Select(c => c.GetString()));
@@ -120,6 +130,9 @@ namespace CP.Tests
             Assert.Contains("P-0", site.Get(System.Net.WebUtility.HtmlDecode(next)));
             Assert.Contains("P-20", site.Get("/CP/Orders/Show/" + author));
             Assert.Contains("P-20", site.Get("/CP/Orders/OrdBooks?sku=" + isbn));
+            var gone = Site.Unique("Gone-");
+            Site.Sql("INSERT INTO Orders (order_number, sku, date, is_delete) VALUES (@p0, @p1, '2099-01-01 00:00:00', 1)", gone, isbn);
+            Assert.DoesNotContain(gone, site.Get("/CP/Orders/OrdBooks?sku="));
             page = site.Get("/CP/Orders/Details/" + order);
             Assert.Contains("Billtown", page);
             Assert.Contains("Shiptown", page);
@@ -127,7 +140,7 @@ namespace CP.Tests
             Assert.Contains("Lookup Author&#39;s book", site.Get("/CP/Orders/getBooksList"));
             Assert.Contains("<select id=\"sku\" name=\"sku\">", site.Get("/CP/Orders/getBooksSKUPartial"));
             Assert.Equal("Lookup Author=Lookup Author's book", site.Get("/CP/Orders/getAuthor/" + isbn));
-            Assert.Contains("An error occurred while processing your request.", site.Get("/CP/Orders/Details/999999"));
+            Assert.Equal("e: Error Link", Site.Msg(site.Get("/CP/Orders/Details/999999")));
         }
     }
 }

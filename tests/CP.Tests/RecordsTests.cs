@@ -13,9 +13,9 @@ namespace CP.Tests
             var site = Site.SignedIn();
             Assert.Contains(file, site.Get("/CP/History/Invoices?auther_id=" + author + "&date1=2025-04-01&date2=2025-11-30"));
             Assert.DoesNotContain(file, site.Get("/CP/History/Invoices?auther_id=" + author + "&date1=2024-01-01&date2=2024-12-31"));
-            Assert.Equal("s: Deleted Successfully", Site.Msg(site.Get("/CP/History/DeleteInvoice/" + id)));
+            Assert.Equal("s: Deleted Successfully", Site.Msg(site.Post("/CP/History/Invoices", "/CP/History/DeleteInvoice/" + id)));
             Assert.DoesNotContain(file, site.Get("/CP/History/Invoices?auther_id=" + author));
-            Assert.Equal("e: Error in Link", Site.Msg(site.Get("/CP/History/DeleteInvoice")));
+            Assert.Equal("e: Error in Link", Site.Msg(site.Post("/CP/History/Invoices", "/CP/History/DeleteInvoice")));
         }
 
         [Fact]

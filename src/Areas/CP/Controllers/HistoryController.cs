@@ -61,6 +61,8 @@ namespace tormeRia.Areas.CP.Controllers
             ViewBag.date2 = date2;
             return View(joined2.ToList());
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteInvoice(int? id)
         {
             
@@ -86,7 +88,7 @@ namespace tormeRia.Areas.CP.Controllers
             }
             catch
             {
-
+                TempData["msg"] = "e: Error Occurs";
             }
             if (Request.UrlReferrer != null)
             {

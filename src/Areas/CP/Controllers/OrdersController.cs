@@ -57,7 +57,7 @@ namespace tormeRia.Areas.CP.Controllers
 
         public ActionResult Show(int id, int len = 20, string q = "", int PageId = 1)
         {
-            int TotalRows = db.Orders.Where(x => x.is_delete == false && x.auther_id == id && (x.Name.Contains(q) || x.comments.Contains(q) || x.sku.Contains(q) || x.product.Contains(q) || x.order_number.Contains(q))).OrderByDescending(x => x.id).Count();
+            int TotalRows = db.Orders.Where(x => x.is_delete == false && x.auther_id == id && (x.quantity_ordered.ToString().Contains(q) || x.Name.Contains(q) || x.comments.Contains(q) || x.sku.Contains(q) || x.product.Contains(q) || x.order_number.Contains(q) || x.order_date.Value.ToString().Contains(q) || x.total_price.ToString().Contains(q))).OrderByDescending(x => x.id).Count();
             int PageSize = len;
             var PageCount = (int)Math.Ceiling((float)TotalRows / (float)PageSize);
             if (PageId < 1 || PageId > PageCount) { PageId = 1; }
@@ -74,12 +74,12 @@ namespace tormeRia.Areas.CP.Controllers
         public ActionResult OrdBooks(string sku, string q = "", string num = null, string sku1 = null, int auth = 0, string title = null, int len = 20, int PageId = 1)
         {
             var r = db.Set<Orders>().AsQueryable();
-            var TotalRows = (sku == null) ? r.Count() : r.Count(x => (sku == null || sku == "" || x.sku.ToLower().Contains(sku.ToLower()) && x.is_delete == false));
+            var TotalRows = (sku == null) ? r.Count(x => x.is_delete == false) : r.Count(x => (sku == null || sku == "" || x.sku.ToLower().Contains(sku.ToLower())) && x.is_delete == false);
             var PageSize = len;
             var PageCount = (int)Math.Ceiling((float)TotalRows / (float)PageSize);
             if (PageId < 1 || PageId > PageCount) { PageId = 1; }
             var RecSkip = (PageSize * (PageId - 1));
-            r = r.Where(x => (sku == null || sku == "" || x.sku.ToLower().Contains(sku.ToLower()) && x.is_delete == false)).OrderByDescending(x => x.date).Skip(RecSkip).Take(PageSize);
+            r = r.Where(x => (sku == null || sku == "" || x.sku.ToLower().Contains(sku.ToLower())) && x.is_delete == false).OrderByDescending(x => x.date).Skip(RecSkip).Take(PageSize);
             var List = r.ToList();
             ViewBag.PageId = PageId;
             ViewBag.PageCount = PageCount;
@@ -96,6 +96,11 @@ namespace tormeRia.Areas.CP.Controllers
         {
             int aid = 0;
             var item = db.Orders.Where(r => r.id == id && r.is_delete == false).FirstOrDefault();
+            if (item == null)
+            {
+                TempData["msg"] = "e: Error Link";
+                return RedirectToAction("Index", "Orders");
+            }
             aid = Convert.ToInt32(item.auther_id);
             ViewBag.item = item;
             string bcountry = "";
@@ -117,6 +122,8 @@ namespace tormeRia.Areas.CP.Controllers
             return View();
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Delete(int? id)
         {
             if (id == null)
@@ -231,7 +238,7 @@ namespace tormeRia.Areas.CP.Controllers
                     {
                         foreach (var lk in books)
                         {
-                            var th = db.BookTotalForPeriod.AsNoTracking().Where(q => q.sku == lk.isbn13 && q.from_date.Value.Year <= year1p && q.to_date.Value.Year <= year2p && q.period_id == p2).ToList();
+                            var th = db.BookTotalForPeriod.AsNoTracking().Where(q => q.sku == lk.isbn13 && q.from_date.Value.Year <= year1p && q.to_date.Value.Year <= year2p && q.is_reset == false && q.period_id == p2).ToList();
                             if (th.Count() > 0)
                             {
                                 foreach (var op in th)
@@ -274,6 +281,7 @@ namespace tormeRia.Areas.CP.Controllers
         }
 
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Index2(HttpPostedFileBase FileUpload = null)
         {
             List<string> Errors = new List<string>();
@@ -325,11 +333,10 @@ namespace tormeRia.Areas.CP.Controllers
                             if (extFinder != null)
                             {
                                 
-                                
+                                Orders d = new Orders();
                                 try
                                 {
                                     
-                                Orders d = new Orders();
                                 d.auther_id = extFinder.auther_id;
                                 d.order_number = dataRow.ItemArray[1].ToString();
                                 d.sku = ex.SKU;
@@ -368,9 +375,10 @@ namespace tormeRia.Areas.CP.Controllers
                                         var updateTo = db.Earnings.AsNoTracking().FirstOrDefault(df => df.id_scheme_1 == sc1_id && df.id_scheme_2 == sc2_id && df.sku == null);
                                         defaultValue = updateTo.value;
                                     }
-                                    earning.value = defaultValue;
-                                    db.Entry(earning).State = System.Data.Entity.EntityState.Modified;
-                                    db.SaveChanges();
+                                    if (earning == null)
+                                    {
+                                        earning = new Earnings { value = defaultValue };
+                                    }
 
                                     int auttid = Convert.ToInt32(extFinder.auther_id);
                                     var s = db.authers.Where(w => w.id == auttid).FirstOrDefault();
@@ -501,6 +509,11 @@ namespace tormeRia.Areas.CP.Controllers
                                 {
                                     try
                                     {
+                                        if (d.id != 0)
+                                        {
+                                            db.Orders.Remove(d);
+                                            c--;
+                                        }
                                         Temp_Orders temp = new Temp_Orders();
                                         temp.order_number = dataRow.ItemArray[1].ToString();
                                         temp.sku = dataRow.ItemArray[3].ToString().Replace("-", "");
@@ -801,7 +814,10 @@ namespace tormeRia.Areas.CP.Controllers
 
                     var auttid = Convert.ToInt32(book.auther_id);
                     var Admin = db.authers.AsNoTracking().Where(w => w.id == auttid).FirstOrDefault();
-                    SendNotification(auttid, Admin.fcm_token, Admin.device_type, "order", auther.sku, "New Order", "A new book has been sold.\n Click “View Details” for more information.", "");
+                    if (Admin != null)
+                    {
+                        SendNotification(auttid, Admin.fcm_token, Admin.device_type, "order", auther.sku, "New Order", "A new book has been sold.\n Click “View Details” for more information.", "");
+                    }
 
 
                     string earn_order = auther.local_sort_text1;
@@ -962,7 +978,8 @@ namespace tormeRia.Areas.CP.Controllers
                                             new DataColumn("Amt",typeof(double)),
                                             new DataColumn("Customer",typeof(string))});
 
-            var ol = db.Temp_Orders.Where(r => r.Name == "x").ToList();
+            var ids = (Ids ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
+            var ol = db.Temp_Orders.Where(r => ids.Contains(r.id)).ToList();
             foreach (var o in ol)
             {
                 grid.Rows.Add(o.local_sort_text1, o.order_number, o.order_date, o.sku, o.product, o.quantity_ordered, o.total_price, "");

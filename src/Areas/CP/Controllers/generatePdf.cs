@@ -30,7 +30,7 @@ namespace tormeRia.Areas.CP.Controllers
     }
    
 
-    [AllowAnonymous]
+    [Authorize]
     public class pdfController : Controller
     {
 
