@@ -34,10 +34,13 @@ namespace CP.Tests
             var site = Site.SignedIn();
             var email = Site.Unique("edit") + "@cp.example";
             var id = AddAdmin(site, email);
-            var page = site.Post("/CP/Admin/Edit/" + id, "/CP/Admin/Edit", "ID", id.ToString(), "Email", email, "Name", "Edited Name", "Mobile", "777", "Address", "New Road", "Password", "second-pw", "linkId", "2");
+            var page = site.Post("/CP/Admin/Edit/" + id, "/CP/Admin/Edit", "ID", id.ToString(), "Email", email, "Name", "Edited Name", "Mobile", "777", "Address", "New Road", "Password", "", "linkId", "2");
             Assert.Equal("s: Data Saved Successfully", Site.Msg(page));
             Assert.Equal("Edited Name|777|New Road", Site.Sql("SELECT Name || '|' || Mobile || '|' || Address FROM admin WHERE ID = @p0", id));
             Assert.Equal(2, Site.Count("SELECT LinkID FROM AdminLinks WHERE AdminID = @p0", id));
+            page = site.Post("/CP/Admin/Edit/" + id, "/CP/Admin/Edit", "ID", id.ToString(), "Email", email, "Name", "N", "Mobile", "7", "Password", "12345", "linkId", "2");
+            Assert.Equal("e: Passwords must be at least 6 characters.", Site.Msg(page));
+            site.Post("/CP/Admin/Edit/" + id, "/CP/Admin/Edit", "ID", id.ToString(), "Email", email, "Name", "Edited Name", "Mobile", "777", "Password", "second-pw", "linkId", "2");
             Assert.Equal(site.Get("/CP/Admin/encry?str=second-pw"), Site.Sql("SELECT Password FROM admin WHERE ID = @p0", id));
             Site.SignedIn(email, "second-pw");
             page = site.Post("/CP/Admin/Edit/" + id, "/CP/Admin/Edit", "ID", id.ToString(), "Email", email, "Name", "X", "Mobile", "123456789012345");
@@ -52,11 +55,12 @@ namespace CP.Tests
             var email = Site.Unique("pw") + "@cp.example";
             AddAdmin(site, email);
             var userId = (string)Site.Sql("SELECT AspNetUserId FROM admin WHERE Email = @p0", email);
-            site.Get("/CP/Admin/ChangePassword?UserId=" + userId + "&OldPassword=first-pw&NewPassword=changed-pw");
+            Assert.Contains("href=\"/CP/Logs/Index\"", site.Get("/CP/Admin/ChangePassword?UserId=" + userId + "&OldPassword=first-pw&NewPassword=changed-pw"));
             Assert.Equal(site.Get("/CP/Admin/encry?str=changed-pw"), Site.Sql("SELECT Password FROM admin WHERE Email = @p0", email));
             Site.SignedIn(email, "changed-pw");
-            site = Site.SignedIn();
-            site.Post("/CP/Admin/Add", "/CP/Admin/ResetPassword", "Id", userId, "password", "reset-pw");
+            Assert.Contains("href=\"/CP/Logs/Index\"", site.Post("/CP/Admin/Add", "/CP/Admin/ResetPassword", "Id", userId, "password", "reset-pw"));
+            site.Post("/CP/Admin/Add", "/CP/Admin/ResetPassword", "Id", userId, "password", "12");
+            Assert.Equal(site.Get("/CP/Admin/encry?str=reset-pw"), Site.Sql("SELECT Password FROM admin WHERE Email = @p0", email));
             Site.SignedIn(email, "reset-pw");
             Assert.Contains("Invalid login attempt.", new Site().SignIn(email, "changed-pw"));
         }
@@ -67,12 +71,12 @@ namespace CP.Tests
             var site = Site.SignedIn();
             var email = Site.Unique("del") + "@cp.example";
             var id = AddAdmin(site, email);
-            var page = site.Get("/CP/Admin/Delete/" + id, "/CP/Admin/Index");
+            var page = site.Post("/CP/Admin/Index", "/CP/Admin/Delete/" + id);
             Assert.Equal("s: Deleted Successfully", Site.Msg(page));
             Assert.DoesNotContain(email, page);
             Assert.Equal(true, Site.Sql("SELECT IsDelete FROM admin WHERE ID = @p0", id));
             Assert.Equal("Delete", Site.Sql("SELECT Action FROM Logs WHERE TableName = 'Admin' ORDER BY ID DESC LIMIT 1"));
-            Assert.Equal("e: Error in Link", Site.Msg(site.Get("/CP/Admin/Delete")));
+            Assert.Equal("e: Error in Link", Site.Msg(site.Post("/CP/Admin/Index", "/CP/Admin/Delete")));
         }
 
         [Fact]
@@ -83,6 +87,8 @@ namespace CP.Tests
             var page = site.Post("/CP/Admin/Permission/" + id, "/CP/Admin/Permission", "Id", id.ToString(), "linkId", "4", "linkId", "5");
             Assert.Equal("s: Saved Successfully", Site.Msg(page));
             Assert.Equal("4,5", Site.Sql("SELECT group_concat(LinkID) FROM (SELECT LinkID FROM AdminLinks WHERE AdminID = @p0 ORDER BY LinkID)", id));
+            site.Post("/CP/Admin/Permission/" + id, "/CP/Admin/Permission", "Id", id.ToString());
+            Assert.Equal(0, Site.Count("SELECT count(*) FROM AdminLinks WHERE AdminID = @p0", id));
             Assert.Equal("e: Error Link", Site.Msg(site.Get("/CP/Admin/Permission/999999")));
         }
 

@@ -26,9 +26,12 @@ namespace CP.Tests
             site.Post("/CP/Admin/Preview/" + id, "/CP/Admin/SendMsg", "toEmail", "Mail.Author@author.example", "subject", outside, "msg", "x", "file", "../../Web.config");
             Assert.NotEqual(200, site.Status);
             Assert.DoesNotContain(outside, Site.Mail);
+            var linked = Site.Unique("Linked ");
+            site.Get("/CP/Home/SendEmail?email=someone@author.example&bdy=Hi&subject=" + linked);
             var plain = Site.Unique("Plain ");
-            site.Get("/CP/Home/SendEmail?email=someone@author.example&bdy=Hi&subject=" + Uri.EscapeDataString(plain));
+            site.Post("/CP/Admin/Preview/" + id, "/CP/Home/SendEmail", "email", "someone@author.example", "bdy", "Hi", "subject", plain);
             Assert.Contains("Subject: " + plain, Site.Mail);
+            Assert.DoesNotContain(linked, Site.Mail);
         }
 
         [Fact]

@@ -34,6 +34,11 @@ namespace CP.Tests
             site.Get("/CP/Logs/gotologin");
             site.Get("/CP/Home/dashboard");
             Assert.StartsWith("/Account/Login?ReturnUrl=", site.Location);
+            var email = Site.Unique("gone") + "@cp.example";
+            Site.SignedIn().Post("/CP/Admin/Add", "/CP/Admin/Add", "Name", "Gone", "Email", email, "Mobile", "1", "Address", "a", "Password", "secret1");
+            Site.Sql("DELETE FROM admin WHERE Email = @p0", email);
+            site.SignIn(email, "secret1");
+            Assert.Equal("/Account/Login", site.Location);
         }
 
         [Fact]

@@ -59,7 +59,7 @@ namespace tormeRia.Areas.CP.Controllers
         {
             int ss = (from x in db.admin where x.IsDelete == false && x.ID != 2 && (x.Name.Contains(q) || x.Mobile.Contains(q) || x.Email.Contains(q) || x.Address.Contains(q)) orderby x.ID descending select x).Count();
             int pp = len;
-            int PageCount = (int)Math.Ceiling((float)ss / (float)pp);
+            int PageCount = len == 0 ? 1 : (int)Math.Ceiling((float)ss / (float)pp);
             if (PageId < 1 || PageId > PageCount) PageId = 1;
             int Skip = pp * (PageId - 1);
             ViewBag.PageId = PageId;
@@ -88,7 +88,10 @@ namespace tormeRia.Areas.CP.Controllers
             else
             {
                 TempData["msg"] = "e: Auther Not Exists";
-                return Redirect(Request.UrlReferrer.ToString());
+                if (Request.UrlReferrer != null)
+                    return Redirect(Request.UrlReferrer.ToString());
+                else
+                    return RedirectToAction("index", "Admin");
             }
 
         }
@@ -165,7 +168,7 @@ namespace tormeRia.Areas.CP.Controllers
                             {
                                 newAdmin.Links.Remove(item);
                             }
-                            foreach (var item in linkId)
+                            foreach (var item in linkId ?? new int[0])
                             {
                                 var link = db.Links.Find(item);
                                 newAdmin.Links.Add(link);
@@ -176,6 +179,7 @@ namespace tormeRia.Areas.CP.Controllers
                         catch
                         {
                             TempData["msg"] = "e: Error Occurs ";
+                            return Redirect(this.Request.UrlReferrer.ToString());
                         }
                         TempData["msg"] = "s: Added Successfully";
                         return Redirect(this.Request.UrlReferrer.ToString());
@@ -230,6 +234,7 @@ namespace tormeRia.Areas.CP.Controllers
         /// <param name="a"></param>
         /// <returns></returns>
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public async Task<ActionResult> Edit(admin a, int[] linkId)
         {
 
@@ -252,20 +257,24 @@ namespace tormeRia.Areas.CP.Controllers
                             var EditObj = db.admin.Where(f => f.AspNetUserId == itemFromDB.AspNetUserId && f.IsDelete == false).FirstOrDefault();
                             EditObj.Password = encry(a.Password);
                             db.SaveChanges();
-
-                            var newAdmin = db.admin.Include("Links").Where(x => x.ID == EditObj.ID).FirstOrDefault();
-                            var oldLink = newAdmin.Links.ToList();
-                            foreach (var item in oldLink)
-                            {
-                                newAdmin.Links.Remove(item);
-                            }
-                            foreach (var item in linkId)
-                            {
-                                var link = db.Links.Find(item);
-                                newAdmin.Links.Add(link);
-                            }
-                            db.SaveChanges();
                         }
+                        else
+                        {
+                            TempData["msg"] = "e: " + string.Join(", ", resulte1.Errors);
+                            return Redirect("/CP/Admin/Edit?id=" + a.ID);
+                        }
+                    }
+
+                    var newAdmin = db.admin.Include("Links").Where(x => x.ID == itemFromDB.ID).FirstOrDefault();
+                    var oldLink = newAdmin.Links.ToList();
+                    foreach (var item in oldLink)
+                    {
+                        newAdmin.Links.Remove(item);
+                    }
+                    foreach (var item in linkId ?? new int[0])
+                    {
+                        var link = db.Links.Find(item);
+                        newAdmin.Links.Add(link);
                     }
                     db.Logs.Add(new Logs { AdminID = AdminId, TableName = "Admin", Action = "Edit", TransitionAt = dt, IP = ipAddress });
                     db.SaveChanges();
@@ -295,7 +304,7 @@ namespace tormeRia.Areas.CP.Controllers
             if (result.Succeeded)
             {
                 var user = await UserManager.FindByIdAsync(UserId);
-                if (user != null)
+                if (user != null && user.Email == User.Identity.Name)
                 {
                     await SignInManager.SignInAsync(user, isPersistent: false, rememberBrowser: false);
                 }
@@ -312,14 +321,16 @@ namespace tormeRia.Areas.CP.Controllers
 
         #region Delete
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Delete(int? id)
         {
-            if (id == null)
+            var admin = db.admin.Where(e => e.ID == id).FirstOrDefault();
+            if (id == null || admin == null)
             {
                 TempData["msg"] = "e: Error in Link";
                 return RedirectToAction("index", "Admin");
             }
-            var admin = db.admin.Where(e => e.ID == id).FirstOrDefault();
             admin.IsDelete = true;
             admin.Active = false;
             db.Logs.Add(new Logs { AdminID = AdminId, TableName = "Admin", Action = "Delete", TransitionAt = dt, IP = ipAddress });
@@ -367,7 +378,7 @@ namespace tormeRia.Areas.CP.Controllers
                 {
                     admin.Links.Remove(item);
                 }
-                foreach (var item in linkId)
+                foreach (var item in linkId ?? new int[0])
                 {
                     var link = db.Links.Find(item);
                     admin.Links.Add(link);
@@ -388,16 +399,23 @@ namespace tormeRia.Areas.CP.Controllers
         [ValidateAntiForgeryToken]
         public async Task<ActionResult> ResetPassword(string Id, string password)
         {
-            var removePassResult = await UserManager.RemovePasswordAsync(Id);
-            var addPassResult = await UserManager.AddPasswordAsync(Id, password);
-            var result = addPassResult;
+            var result = await UserManager.PasswordValidator.ValidateAsync(password);
+            if (result.Succeeded)
+            {
+                var removePassResult = await UserManager.RemovePasswordAsync(Id);
+                var addPassResult = await UserManager.AddPasswordAsync(Id, password);
+                result = addPassResult;
+            }
             if (result.Succeeded)
             {
                 var user = await UserManager.FindByIdAsync(Id);
-                if (user != null)
+                if (user != null && user.Email == User.Identity.Name)
                 {
                     await SignInManager.SignInAsync(user, isPersistent: false, rememberBrowser: false);
                 }
+                var EditObj = db.admin.Where(f => f.AspNetUserId == Id && f.IsDelete == false).FirstOrDefault();
+                EditObj.Password = encry(password);
+                db.SaveChanges();
                 return RedirectToAction("Index", "Admin");
             }
             AddErrors(result);

@@ -21,6 +21,7 @@ namespace tormeRia.Areas.CP.Controllers
         protected admin admin1;
         protected int RowsPerPage = 10;
         protected string ipAddress;
+        private ActionResult loginResult;
 
         protected override void Dispose(bool disposing)
         {
@@ -129,16 +130,24 @@ namespace tormeRia.Areas.CP.Controllers
                     }
                     else
                     {
-                        gotologin();
+                        loginResult = gotologin();
                         TempData["msg"] = "e: Error Occurs";
                     }
                 }
             }
             catch (Exception)
             {
-                gotologin();
+                loginResult = gotologin();
                 TempData["msg"] = "e: Error Occurs";
             }
+        }
+        protected override void OnActionExecuting(ActionExecutingContext filterContext)
+        {
+            if (loginResult != null)
+            {
+                filterContext.Result = loginResult;
+            }
+            base.OnActionExecuting(filterContext);
         }
         public ActionResult gotologin()
         {
@@ -149,6 +158,7 @@ namespace tormeRia.Areas.CP.Controllers
 
         //Push Notification
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult SendNotification(int userId, string deviceId, string deviceOS, string Action, string ActionId, string title, string message, string img)
         {
             var serverKey = "YOUR_FCM_SERVER_KEY";
@@ -234,6 +244,8 @@ namespace tormeRia.Areas.CP.Controllers
         }
 
         //SendEmail
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult SendEmail(string email, string subject, string bdy, string emm = "noreply@sender.example")
         {
             try
@@ -253,7 +265,7 @@ namespace tormeRia.Areas.CP.Controllers
                 smpt.Credentials = NetworkCred;
                 smpt.Send(mail);
             }
-            catch { }
+            catch { return Json(new { status = 1, msg = "error" }, JsonRequestBehavior.AllowGet); }
             return Json(null, JsonRequestBehavior.AllowGet);
         }
 
@@ -334,7 +346,12 @@ namespace tormeRia.Areas.CP.Controllers
             NetworkCredential NetworkCred;
             NetworkCred = new NetworkCredential("apikey", sendGridApiKey);
             smpt.Credentials = NetworkCred;
-            smpt.Send(mail);
+            using (smpt)
+            using (mail.Attachments)
+            using (mail)
+            {
+                smpt.Send(mail);
+            }
         }
 
         [HttpPost]
@@ -360,7 +377,12 @@ namespace tormeRia.Areas.CP.Controllers
             NetworkCredential NetworkCred;
             NetworkCred = new NetworkCredential("apikey", sendGridApiKey);
             smpt.Credentials = NetworkCred;
-            smpt.Send(mail);
+            using (smpt)
+            using (mail.Attachments)
+            using (mail)
+            {
+                smpt.Send(mail);
+            }
         }
     }
 }

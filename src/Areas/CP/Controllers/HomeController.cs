@@ -135,9 +135,6 @@ namespace tormeRia.Areas.CP.Controllers
                     // is written but success is still reported.
                     db.SaveChanges();
                     TempData["msg"] = "s: Send Successfully";
-                    // Returns to the page that posted the form; with no Referer header this
-                    // throws.
-                    return Redirect(Request.UrlReferrer.ToString());
                 }
                 else
                 {
@@ -146,11 +143,20 @@ namespace tormeRia.Areas.CP.Controllers
                 }
 
             }
-            catch
+            catch (ArgumentNullException)
             {
                 TempData["msg"] = "e: Please Enter All Fields";
             }
-            return Redirect(Request.UrlReferrer.ToString());
+            catch
+            {
+                TempData["msg"] = "e: Error Occurs";
+            }
+            // Returns to the page that posted the form, or to this one without a Referer header.
+            if (Request.UrlReferrer != null)
+            {
+                return Redirect(Request.UrlReferrer.ToString());
+            }
+            return RedirectToAction("Index", "Home");
         }
         [HttpGet]
         public void badge()
