@@ -56,10 +56,9 @@ namespace tormeRia.Areas.CP.Controllers
         public static string passwordEncrypt(string inText, string key)
         {
             byte[] src = Encoding.Unicode.GetBytes(inText);
-            Rfc2898DeriveBytes deriveBytes = null;
             using (Aes aes = Aes.Create())
             {
-                deriveBytes = new Rfc2898DeriveBytes(key, new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
+                var deriveBytes = new Rfc2898DeriveBytes(key, new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
                 aes.Key = deriveBytes.GetBytes(32);
                 aes.IV = deriveBytes.GetBytes(16);
                 using (MemoryStream memoryStream = new MemoryStream())
@@ -79,10 +78,9 @@ namespace tormeRia.Areas.CP.Controllers
         {
             cryptTxt = cryptTxt.Replace(" ", "+");
             byte[] src = Convert.FromBase64String(cryptTxt);
-            Rfc2898DeriveBytes deriveBytes = null;
             using (Aes aes = Aes.Create())
             {
-                deriveBytes = new Rfc2898DeriveBytes(key, new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
+                var deriveBytes = new Rfc2898DeriveBytes(key, new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
                 aes.Key = deriveBytes.GetBytes(32);
                 aes.IV = deriveBytes.GetBytes(16);
                 using (MemoryStream memoryStream = new MemoryStream())
@@ -172,46 +170,10 @@ namespace tormeRia.Areas.CP.Controllers
 
                 if (deviceOS == "android")
                 {
-                    var dt = new { to = deviceId, data = new { message = message, title = title, image = img, sound = "default", action = Action, actionid = ActionId }, priority = "high" };
+                    var payload = new { to = deviceId, data = new { message = message, title = title, image = img, sound = "default", action = Action, actionid = ActionId }, priority = "high" };
 
-                    JavaScriptSerializer szz = new JavaScriptSerializer();
-                    var postt = szz.Serialize(dt);
-                    var byteArrayy = Encoding.UTF8.GetBytes(postt);
+                    var byteArray = Encoding.UTF8.GetBytes(new JavaScriptSerializer().Serialize(payload));
 
-
-                    tRequest.Headers.Add(string.Format("Authorization: key={0}", serverKey));
-
-                    tRequest.Headers.Add(string.Format("Sender: id={0}", senderId));
-
-                    tRequest.ContentLength = byteArrayy.Length;
-
-                    using (var dataStreamm = tRequest.GetRequestStream())
-                    {
-                        dataStreamm.Write(byteArrayy, 0, byteArrayy.Length);
-
-                        using (var tResponse = tRequest.GetResponse())
-                        {
-                            using (var dataStreamR = tResponse.GetResponseStream())
-                            {
-                                using (var tReader = new System.IO.StreamReader(dataStreamR))
-                                {
-                                    var sResponseFromServerr = tReader.ReadToEnd();
-                                    return Json(new { status = 0, msg = "success" }, JsonRequestBehavior.AllowGet);
-                                }
-                            }
-                        }
-                    }
-
-
-                }
-                else
-                {
-
-                    var Count = db.Notifications.Where(x => x.auther_id == userId && x.is_read == false).Count();
-                    var dt = new { to = deviceId, data = new { message = message, title = title, image = img, sound = "default", badge = Count + 1, action = Action, actionid = ActionId }, priority = "high" };
-                    JavaScriptSerializer szz = new JavaScriptSerializer();
-                    var post = szz.Serialize(dt);
-                    var byteArray = Encoding.UTF8.GetBytes(post);
 
                     tRequest.Headers.Add(string.Format("Authorization: key={0}", serverKey));
 
@@ -225,11 +187,43 @@ namespace tormeRia.Areas.CP.Controllers
 
                         using (var tResponse = tRequest.GetResponse())
                         {
-                            using (var dataStreamS = tResponse.GetResponseStream())
+                            using (var responseStream = tResponse.GetResponseStream())
                             {
-                                using (var tReader = new System.IO.StreamReader(dataStreamS))
+                                using (var tReader = new System.IO.StreamReader(responseStream))
                                 {
-                                    var sResponseFromServer = tReader.ReadToEnd();
+                                    tReader.ReadToEnd();
+                                    return Json(new { status = 0, msg = "success" }, JsonRequestBehavior.AllowGet);
+                                }
+                            }
+                        }
+                    }
+
+
+                }
+                else
+                {
+
+                    var Count = db.Notifications.Where(x => x.auther_id == userId && x.is_read == false).Count();
+                    var payload = new { to = deviceId, data = new { message = message, title = title, image = img, sound = "default", badge = Count + 1, action = Action, actionid = ActionId }, priority = "high" };
+                    var byteArray = Encoding.UTF8.GetBytes(new JavaScriptSerializer().Serialize(payload));
+
+                    tRequest.Headers.Add(string.Format("Authorization: key={0}", serverKey));
+
+                    tRequest.Headers.Add(string.Format("Sender: id={0}", senderId));
+
+                    tRequest.ContentLength = byteArray.Length;
+
+                    using (var dataStream = tRequest.GetRequestStream())
+                    {
+                        dataStream.Write(byteArray, 0, byteArray.Length);
+
+                        using (var tResponse = tRequest.GetResponse())
+                        {
+                            using (var responseStream = tResponse.GetResponseStream())
+                            {
+                                using (var tReader = new System.IO.StreamReader(responseStream))
+                                {
+                                    tReader.ReadToEnd();
                                     return Json(new { status = 0, msg = "success" }, JsonRequestBehavior.AllowGet);
 
                                 }
@@ -239,7 +233,7 @@ namespace tormeRia.Areas.CP.Controllers
                 }
 
             }
-            return Json(new { status = 0, msg = "success" }, JsonRequestBehavior.AllowGet); ;
+            return Json(new { status = 0, msg = "success" }, JsonRequestBehavior.AllowGet);
 
         }
 
@@ -251,19 +245,14 @@ namespace tormeRia.Areas.CP.Controllers
             try
             {
                 var sendGridApiKey = "YOUR_SENDGRID_API_KEY";
-                MailMessage mail;
-                mail = new MailMessage(emm, email);
+                MailMessage mail = new MailMessage(emm, email);
                 mail.From = new MailAddress(emm, "Ellavio");
                 mail.Subject = subject;
-                var bdd = "<div>" + bdy + "</div>";
-                mail.AlternateViews.Add(AlternateView.CreateAlternateViewFromString(bdd, null, "text/html"));
+                mail.AlternateViews.Add(AlternateView.CreateAlternateViewFromString("<div>" + bdy + "</div>", null, "text/html"));
 
-                SmtpClient smpt;
-                smpt = new SmtpClient();
-                NetworkCredential NetworkCred;
-                NetworkCred = new NetworkCredential("apikey", sendGridApiKey);
-                smpt.Credentials = NetworkCred;
-                smpt.Send(mail);
+                SmtpClient smtp = new SmtpClient();
+                smtp.Credentials = new NetworkCredential("apikey", sendGridApiKey);
+                smtp.Send(mail);
             }
             catch { return Json(new { status = 1, msg = "error" }, JsonRequestBehavior.AllowGet); }
             return Json(null, JsonRequestBehavior.AllowGet);
@@ -329,28 +318,23 @@ namespace tormeRia.Areas.CP.Controllers
         public void SendMsg(string toEmail, string subject, string msg, string file = null, string emm = "noreply@sender.example")
         {
             var sendGridApiKey = "YOUR_SENDGRID_API_KEY";
-            MailMessage mail;
-            mail = new MailMessage(emm, toEmail);
+            MailMessage mail = new MailMessage(emm, toEmail);
             mail.From = new MailAddress(emm, "Ellavio");
             mail.Subject = subject;
-            var Mg = "<div>" + msg + "</div>";
-            mail.AlternateViews.Add(AlternateView.CreateAlternateViewFromString(Mg, null, "text/html"));
+            mail.AlternateViews.Add(AlternateView.CreateAlternateViewFromString("<div>" + msg + "</div>", null, "text/html"));
 
             if(file!=null)
             {
                 mail.Attachments.Add(new Attachment(MapOriginalImagePath(file)));
             }
 
-            SmtpClient smpt;
-            smpt = new SmtpClient();
-            NetworkCredential NetworkCred;
-            NetworkCred = new NetworkCredential("apikey", sendGridApiKey);
-            smpt.Credentials = NetworkCred;
-            using (smpt)
+            SmtpClient smtp = new SmtpClient();
+            smtp.Credentials = new NetworkCredential("apikey", sendGridApiKey);
+            using (smtp)
             using (mail.Attachments)
             using (mail)
             {
-                smpt.Send(mail);
+                smtp.Send(mail);
             }
         }
 
@@ -360,28 +344,23 @@ namespace tormeRia.Areas.CP.Controllers
         public void SendInvite(string toEmail, string subject, string msg, string file = null, string emm = "noreply@sender.example")
         {
             var sendGridApiKey = "YOUR_SENDGRID_API_KEY";
-            MailMessage mail;
-            mail = new MailMessage(emm, toEmail);
+            MailMessage mail = new MailMessage(emm, toEmail);
             mail.From = new MailAddress(emm, "Ellavio");
             mail.Subject = subject;
-            var Mg = "<div>" + msg + "</div>";
-            mail.AlternateViews.Add(AlternateView.CreateAlternateViewFromString(Mg, null, "text/html"));
+            mail.AlternateViews.Add(AlternateView.CreateAlternateViewFromString("<div>" + msg + "</div>", null, "text/html"));
 
             if (file != null)
             {
                 mail.Attachments.Add(new Attachment(MapOriginalImagePath(file)));
             }
 
-            SmtpClient smpt;
-            smpt = new SmtpClient();
-            NetworkCredential NetworkCred;
-            NetworkCred = new NetworkCredential("apikey", sendGridApiKey);
-            smpt.Credentials = NetworkCred;
-            using (smpt)
+            SmtpClient smtp = new SmtpClient();
+            smtp.Credentials = new NetworkCredential("apikey", sendGridApiKey);
+            using (smtp)
             using (mail.Attachments)
             using (mail)
             {
-                smpt.Send(mail);
+                smtp.Send(mail);
             }
         }
     }
