@@ -57,15 +57,14 @@ namespace tormeRia.Areas.CP.Controllers
         // GET: Admin
         public ActionResult Index(string sortOrder, int len = 20, string q = "", int PageId = 1)
         {
-            int ss = (from x in db.admin where x.IsDelete == false && x.ID != 2 && (x.Name.Contains(q) || x.Mobile.Contains(q) || x.Email.Contains(q) || x.Address.Contains(q)) orderby x.ID descending select x).Count();
-            int pp = len;
-            int PageCount = len == 0 ? 1 : (int)Math.Ceiling((float)ss / (float)pp);
+            int TotalRows = (from x in db.admin where x.IsDelete == false && x.ID != 2 && (x.Name.Contains(q) || x.Mobile.Contains(q) || x.Email.Contains(q) || x.Address.Contains(q)) orderby x.ID descending select x).Count();
+            int PageCount = len == 0 ? 1 : (int)Math.Ceiling((float)TotalRows / len);
             if (PageId < 1 || PageId > PageCount) PageId = 1;
-            int Skip = pp * (PageId - 1);
+            int Skip = len * (PageId - 1);
             ViewBag.PageId = PageId;
             ViewBag.PageCount = PageCount;
             ViewBag.BaseURL = "/CP/Admin/?q=" + q;
-            var items = (from x in db.admin where x.IsDelete == false && x.ID != 2 && (x.Name.Contains(q) || x.Mobile.Contains(q) || x.Email.Contains(q) || x.Address.Contains(q)) orderby x.ID descending select x).Skip(Skip).Take(pp);
+            var items = (from x in db.admin where x.IsDelete == false && x.ID != 2 && (x.Name.Contains(q) || x.Mobile.Contains(q) || x.Email.Contains(q) || x.Address.Contains(q)) orderby x.ID descending select x).Skip(Skip).Take(len);
             if (len == 0)
             {
                 items = (from x in db.admin where x.IsDelete == false && x.ID != 2 && (x.Name.Contains(q) || x.Mobile.Contains(q) || x.Email.Contains(q) || x.Address.Contains(q)) orderby x.ID descending select x);

@@ -12,16 +12,15 @@ namespace tormeRia.Areas.CP.Controllers
         {
             // Rows with a null date always match; a missing date1 or date3 leaves that side open.
             var s = db.cronLog.Where(x => x.date == null || ((date1 == null || x.date >= date1) && (date3 == null || x.date <= date3))).Count();
-            var x_len = len;
             // 45 rows at 20 per page gives 3 pages; zero rows gives 0 pages, so PageId falls back
             // to 1.
-            var totalPagesCount = (int)Math.Ceiling((double)((float)s / (float)x_len));
+            var totalPagesCount = (int)Math.Ceiling((float)s / len);
             if (PageId < 1 || PageId > totalPagesCount)
             {
                 PageId = 1;
             }
             // Page 3 at 20 per page skips 40 rows.
-            var skip = x_len * (PageId - 1);
+            var skip = len * (PageId - 1);
             ViewBag.BaseURL = "/CP/CronJob/Index?date1=" + date1 + "&date3=" + date3;
 
             var cronJob = db.cronLog.Where(x =>(x.date == null || (date1 == null || x.date >= date1) && (date3 == null || x.date <= date3))).OrderByDescending(x => x.Id).Skip(skip).Take(len).ToList();

@@ -16,13 +16,12 @@ namespace tormeRia.Areas.CP.Controllers
             // With the default empty q, Contains matches every row whose question or answer is
             // non-null.
             var s = db.FAQs.Where(x => x.question.Contains(q) || x.answer.Contains(q) ).OrderByDescending(x => x.id).Count();
-            var x_len = len;
-            var totalPagesCount = len == 0 ? 1 : (int)Math.Ceiling((double)((float)s / (float)x_len));
+            var totalPagesCount = len == 0 ? 1 : (int)Math.Ceiling((float)s / len);
             if (PageId < 1 || PageId > totalPagesCount)
             {
                 PageId = 1;
             }
-            var skip = x_len * (PageId - 1);
+            var skip = len * (PageId - 1);
             ViewBag.PageId = PageId;
             ViewBag.PageCount = totalPagesCount;
             ViewBag.BaseURL = "/CP/FAQs/?q=" + q;

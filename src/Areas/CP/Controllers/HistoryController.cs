@@ -47,12 +47,11 @@ namespace tormeRia.Areas.CP.Controllers
             }
             else
             CountAll = db.Invoices.Where(x=> x.is_delete == false).Count();
-            int take = len;
-            int PageCount = (int)Math.Ceiling((float)CountAll / (float)take);
+            int PageCount = (int)Math.Ceiling((float)CountAll / len);
             if (PageId < 1 || PageId > PageCount)
                 PageId = 1;
-            int Skip = (take * (PageId - 1));
-            var joined2 = getInvoicesAndAuthers(f).Skip(Skip).Take(take).ToList();
+            int Skip = len * (PageId - 1);
+            var joined2 = getInvoicesAndAuthers(f).Skip(Skip).Take(len).ToList();
             ViewBag.PageId = PageId;
             ViewBag.PageCount =  PageCount;
             ViewBag.BaseURL = "/CP/History/Invoices?auther_id="+auther_id+"&date1="+date1+"&date2="+date2;

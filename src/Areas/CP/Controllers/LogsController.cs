@@ -12,18 +12,18 @@ namespace tormeRia.Areas.CP.Controllers
         // GET: CP/Logs
         public ActionResult Index(string q = "", int PageId = 1)
         {
-            int count = (int)Math.Ceiling(db.Logs.Where(x => x.Action.Contains(q) || x.TableName.Contains(q)).OrderByDescending(x => x.ID).Count() / (float)RowsPerPage);
-            if (PageId > count || PageId < 1)
+            int PageCount = (int)Math.Ceiling(db.Logs.Where(x => x.Action.Contains(q) || x.TableName.Contains(q)).OrderByDescending(x => x.ID).Count() / (float)RowsPerPage);
+            if (PageId > PageCount || PageId < 1)
             {
                 PageId = 1;
             }
             int RowsToSkip = RowsPerPage * (PageId - 1);
             ViewBag.PageId = PageId;
-            ViewBag.PageCount = count;
+            ViewBag.PageCount = PageCount;
             ViewBag.BaseURL = "/CP/Logs/?q=" + q;
-            List<Logs> product = db.Logs.Where(x => x.Action.Contains(q) || x.TableName.Contains(q)).OrderByDescending(x => x.ID).Skip(RowsToSkip).Take(RowsPerPage).ToList();
+            List<Logs> logs = db.Logs.Where(x => x.Action.Contains(q) || x.TableName.Contains(q)).OrderByDescending(x => x.ID).Skip(RowsToSkip).Take(RowsPerPage).ToList();
             ViewBag.q = q;
-            return View(product);
+            return View(logs);
         }
 
         [HttpPost]

@@ -20,11 +20,10 @@ namespace tormeRia.Areas.CP.Controllers
         {
             var r = db.Set<Orders>().AsQueryable();
             var TotalRows = (num == null && sku == null && tit == null && auther_id == 0) ? r.Count() : r.Count(x => (num == null || num == "" || x.order_number == num) && (sku == null || sku == "" || x.sku.ToLower().Contains(sku.ToLower())) && (tit == null || tit == "" || x.product.ToLower().Contains(tit.ToLower())) && (auther_id == 0 || x.auther_id == auther_id) && x.is_delete == false);
-            var PageSize = len;
-            var PageCount = (int)Math.Ceiling((float)TotalRows / (float)PageSize);
+            var PageCount = (int)Math.Ceiling((float)TotalRows / len);
             if (PageId < 1 || PageId > PageCount) { PageId = 1; }
-            var RecSkip = (PageSize * (PageId - 1));
-            r = r.Where(x => ((num == null || num == "" || x.order_number == num) && (sku == null || sku == "" || x.sku.ToLower().Contains(sku.ToLower())) && (tit == null || tit == "" || x.product.ToLower().Contains(tit.ToLower())) && (auther_id == 0 || x.auther_id == auther_id) && x.is_delete == false)).OrderByDescending(x => x.date).Skip(RecSkip).Take(PageSize);
+            var RecSkip = len * (PageId - 1);
+            r = r.Where(x => ((num == null || num == "" || x.order_number == num) && (sku == null || sku == "" || x.sku.ToLower().Contains(sku.ToLower())) && (tit == null || tit == "" || x.product.ToLower().Contains(tit.ToLower())) && (auther_id == 0 || x.auther_id == auther_id) && x.is_delete == false)).OrderByDescending(x => x.date).Skip(RecSkip).Take(len);
             var List = r.ToList();
             ViewBag.PageId = PageId;
             ViewBag.PageCount = PageCount;
@@ -58,15 +57,14 @@ namespace tormeRia.Areas.CP.Controllers
         public ActionResult Show(int id, int len = 20, string q = "", int PageId = 1)
         {
             int TotalRows = db.Orders.Where(x => x.is_delete == false && x.auther_id == id && (x.quantity_ordered.ToString().Contains(q) || x.Name.Contains(q) || x.comments.Contains(q) || x.sku.Contains(q) || x.product.Contains(q) || x.order_number.Contains(q) || x.order_date.Value.ToString().Contains(q) || x.total_price.ToString().Contains(q))).OrderByDescending(x => x.id).Count();
-            int PageSize = len;
-            var PageCount = (int)Math.Ceiling((float)TotalRows / (float)PageSize);
+            var PageCount = (int)Math.Ceiling((float)TotalRows / len);
             if (PageId < 1 || PageId > PageCount) { PageId = 1; }
-            var RecSkip = (PageSize * (PageId - 1));
+            var RecSkip = len * (PageId - 1);
             ViewBag.PageId = PageId;
             ViewBag.PageCount = PageCount;
             ViewBag.BaseURL = "/CP/Orders/Show/" + id + "?q=" + q;
 
-            var List = db.Orders.Where(x => x.is_delete == false && x.auther_id == id && (x.quantity_ordered.ToString().Contains(q) || x.Name.Contains(q) || x.comments.Contains(q) || x.sku.Contains(q) || x.product.Contains(q) || x.order_number.Contains(q) || x.order_date.Value.ToString().Contains(q) || x.total_price.ToString().Contains(q))).OrderByDescending(x => x.id).Skip(RecSkip).Take(PageSize).ToList();
+            var List = db.Orders.Where(x => x.is_delete == false && x.auther_id == id && (x.quantity_ordered.ToString().Contains(q) || x.Name.Contains(q) || x.comments.Contains(q) || x.sku.Contains(q) || x.product.Contains(q) || x.order_number.Contains(q) || x.order_date.Value.ToString().Contains(q) || x.total_price.ToString().Contains(q))).OrderByDescending(x => x.id).Skip(RecSkip).Take(len).ToList();
             ViewBag.q = q;
             return View(List);
         }
@@ -75,11 +73,10 @@ namespace tormeRia.Areas.CP.Controllers
         {
             var r = db.Set<Orders>().AsQueryable();
             var TotalRows = (sku == null) ? r.Count(x => x.is_delete == false) : r.Count(x => (sku == null || sku == "" || x.sku.ToLower().Contains(sku.ToLower())) && x.is_delete == false);
-            var PageSize = len;
-            var PageCount = (int)Math.Ceiling((float)TotalRows / (float)PageSize);
+            var PageCount = (int)Math.Ceiling((float)TotalRows / len);
             if (PageId < 1 || PageId > PageCount) { PageId = 1; }
-            var RecSkip = (PageSize * (PageId - 1));
-            r = r.Where(x => (sku == null || sku == "" || x.sku.ToLower().Contains(sku.ToLower())) && x.is_delete == false).OrderByDescending(x => x.date).Skip(RecSkip).Take(PageSize);
+            var RecSkip = len * (PageId - 1);
+            r = r.Where(x => (sku == null || sku == "" || x.sku.ToLower().Contains(sku.ToLower())) && x.is_delete == false).OrderByDescending(x => x.date).Skip(RecSkip).Take(len);
             var List = r.ToList();
             ViewBag.PageId = PageId;
             ViewBag.PageCount = PageCount;

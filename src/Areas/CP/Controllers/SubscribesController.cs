@@ -12,18 +12,16 @@ namespace tormeRia.Areas.CP.Controllers
         {
             ViewBag.PageId = PageId;
             var Total = db.Subscribe.Where(x => (x.email.Contains(q) || x.date.Value.ToString().Contains(q)) && x.is_delete == false).OrderByDescending(x => x.id).Count();
-            int limit;
-            limit = len;
-            var TotalPages = (int)Math.Ceiling(((float)Total / (float)limit));
+            var TotalPages = (int)Math.Ceiling((float)Total / len);
 
             if (PageId < 1 || PageId > TotalPages)
                 PageId = 1;
-            int PagingStart = (int)(limit * (PageId - 1));
+            int PagingStart = len * (PageId - 1);
 
             ViewBag.PageCount = TotalPages;
             ViewBag.BaseURL = "/CP/Subscribes/?q=" + q;
 
-            var s = db.Subscribe.Where(x => (x.email.Contains(q) || x.date.Value.ToString().Contains(q)) && x.is_delete == false).OrderByDescending(x => x.id).Skip(PagingStart).Take(limit);
+            var s = db.Subscribe.Where(x => (x.email.Contains(q) || x.date.Value.ToString().Contains(q)) && x.is_delete == false).OrderByDescending(x => x.id).Skip(PagingStart).Take(len);
 
             ViewBag.q = q;
             return View(s.ToList());
