@@ -32,10 +32,10 @@ namespace tormeRia.Areas.CP.Controllers
             ViewBag.title = tit;
             ViewBag.sku = sku;
             ViewBag.auther = "";
-            var auT = db.authers.Where(f => f.is_delete == false && f.id == auther_id).FirstOrDefault();
-            if (auT != null)
+            var auther = db.authers.Where(f => f.is_delete == false && f.id == auther_id).FirstOrDefault();
+            if (auther != null)
             {
-                ViewBag.auther = auT.name;
+                ViewBag.auther = auther.name;
 
             }
             return View(List);
@@ -85,36 +85,32 @@ namespace tormeRia.Areas.CP.Controllers
             ViewBag.title = title;
             ViewBag.sku = sku;
             ViewBag.auth = auth;
-            return View(List.ToList());
+            return View(List);
 
         }
 
         public ActionResult Details(int id)
         {
-            int aid = 0;
             var item = db.Orders.Where(r => r.id == id && r.is_delete == false).FirstOrDefault();
             if (item == null)
             {
                 TempData["msg"] = "e: Error Link";
                 return RedirectToAction("Index", "Orders");
             }
-            aid = Convert.ToInt32(item.auther_id);
+            int aid = Convert.ToInt32(item.auther_id);
             ViewBag.item = item;
-            string bcountry = "";
-            string scountry = "";
-            var biling = db.BillingAddress.Where(b => b.auther_id == aid).FirstOrDefault();
-            if (biling != null)
+            var billing = db.BillingAddress.Where(b => b.auther_id == aid).FirstOrDefault();
+            if (billing != null)
             {
-                @ViewBag.bcountry = db.country.Where(f => f.id == biling.BillingCountry).FirstOrDefault().country_en_name;
-                ViewBag.biling = biling;
+                ViewBag.bcountry = db.country.Where(f => f.id == billing.BillingCountry).FirstOrDefault().country_en_name;
+                ViewBag.billing = billing;
 
             }
             var shipping = db.ShippingAddress.Where(b => b.auther_id == aid).FirstOrDefault();
             if (shipping != null)
             {
-                scountry = db.country.Where(f => f.id == shipping.ShippingCountry).FirstOrDefault().country_en_name;
+                ViewBag.scountry = db.country.Where(f => f.id == shipping.ShippingCountry).FirstOrDefault().country_en_name;
                 ViewBag.shipping = shipping;
-                ViewBag.scountry = scountry;
             }
             return View();
         }
@@ -185,8 +181,8 @@ namespace tormeRia.Areas.CP.Controllers
 
                     }
 
-                    string dateFleft = db.Periods.FirstOrDefault(p => p.id == period).date_from;
-                    string dateto = db.Periods.FirstOrDefault(p => p.id == period).date_to;
+                    string dateFrom = db.Periods.FirstOrDefault(p => p.id == period).date_from;
+                    string dateTo = db.Periods.FirstOrDefault(p => p.id == period).date_to;
 
                     var tr = db.BookTotalForPeriod.AsNoTracking().FirstOrDefault(bt => bt.sku == itemFromDB.sku && bt.from_date <= itemFromDB.order_date && bt.to_date >= itemFromDB.order_date && bt.is_reset == false);
                     if (tr != null)
@@ -294,9 +290,8 @@ namespace tormeRia.Areas.CP.Controllers
                     FileUpload.SaveAs(serverPath + fileName);
                     string destinationFileName = serverPath + fileName;
 
-                    string excelpath = Server.MapPath("~/Content/File/") + fileName;
                     List<Orders> o = new List<Orders>();
-                    using (var stream = new FileStream(excelpath, FileMode.Open, FileAccess.Read))
+                    using (var stream = new FileStream(destinationFileName, FileMode.Open, FileAccess.Read))
                     {
                         IExcelDataReader excelDataReader = null;
                         try
@@ -365,23 +360,22 @@ namespace tormeRia.Areas.CP.Controllers
 
                                     var earning = db.Earnings.FirstOrDefault(er => er.id_scheme_1 == sc1_id && er.id_scheme_2 == sc2_id && er.sku == d.sku);
 
-                                    var val = db.Earnings.AsNoTracking().FirstOrDefault(df => df.id_scheme_1 == sc1_id && df.id_scheme_2 == sc2_id && df.sku == null);
+                                    var defaultEarning = db.Earnings.AsNoTracking().FirstOrDefault(df => df.id_scheme_1 == sc1_id && df.id_scheme_2 == sc2_id && df.sku == null);
                                     double? defaultValue = 0;
-                                    if (val != null)
+                                    if (defaultEarning != null)
                                     {
-                                        var updateTo = db.Earnings.AsNoTracking().FirstOrDefault(df => df.id_scheme_1 == sc1_id && df.id_scheme_2 == sc2_id && df.sku == null);
-                                        defaultValue = updateTo.value;
+                                        defaultValue = defaultEarning.value;
                                     }
                                     if (earning == null)
                                     {
                                         earning = new Earnings { value = defaultValue };
                                     }
 
-                                    int auttid = Convert.ToInt32(extFinder.auther_id);
-                                    var s = db.authers.Where(w => w.id == auttid).FirstOrDefault();
+                                    int autherId = Convert.ToInt32(extFinder.auther_id);
+                                    var s = db.authers.Where(w => w.id == autherId).FirstOrDefault();
                                     if (s != null)
                                     {
-                                        SendNotification(auttid, s.fcm_token, s.device_type, "order", d.sku, "New Order", "A new book has been sold.\n Click “View Details” for more information.", "");
+                                        SendNotification(autherId, s.fcm_token, s.device_type, "order", d.sku, "New Order", "A new book has been sold.\n Click “View Details” for more information.", "");
                                     }
 
                                     double earn = 0.0;
@@ -414,16 +408,15 @@ namespace tormeRia.Areas.CP.Controllers
                                         }
 
                                     }
-                                    string dateFleft = db.Periods.FirstOrDefault(p => p.id == period).date_from;
-                                    string dateto = db.Periods.FirstOrDefault(p => p.id == period).date_to;
-                                    string start1 = y1 + dateFleft;
-                                    string end2 = y2 + dateto;
+                                    string dateFrom = db.Periods.FirstOrDefault(p => p.id == period).date_from;
+                                    string dateTo = db.Periods.FirstOrDefault(p => p.id == period).date_to;
+                                    string start1 = y1 + dateFrom;
+                                    string end2 = y2 + dateTo;
                                     var tr = db.BookTotalForPeriod.FirstOrDefault(bt => bt.sku == d.sku && bt.from_date <= d.order_date && bt.to_date >= d.order_date && bt.is_reset == false);
                                     if (tr != null)
                                     {
-                                        var updateTo = tr;
-                                        updateTo.total_earnings = (updateTo.total_earnings + earn);
-                                        db.Entry(updateTo).State = System.Data.Entity.EntityState.Modified;
+                                        tr.total_earnings += earn;
+                                        db.Entry(tr).State = System.Data.Entity.EntityState.Modified;
                                         db.SaveChanges();
                                     }
                                     else
@@ -488,7 +481,7 @@ namespace tormeRia.Areas.CP.Controllers
                                     Notifications notif = new Notifications();
                                     notif.action = "order";
                                     notif.action_id = d.id;
-                                    notif.auther_id = auttid;
+                                    notif.auther_id = autherId;
                                     notif.earning = d.local_sort_text1;
                                     notif.is_read = false;
                                     notif.price = earn;
@@ -652,7 +645,6 @@ namespace tormeRia.Areas.CP.Controllers
                     Errors.Add("<ul>");
                     Errors.Add("<li>" + "Only Excel file format is allowed" + "</li>");
                     Errors.Add("</ul>");
-                    Errors.ToArray();
 
 
 
@@ -669,32 +661,31 @@ namespace tormeRia.Areas.CP.Controllers
                 }
 
                 Errors.Add("</ul>");
-                Errors.ToArray();
             }
             return Json(Errors, JsonRequestBehavior.AllowGet);
         }
 
         public string getAuthor(string id)
         {
-            string e = "";
-            string h = "";
-            var authr = db.book.AsNoTracking().Where(s => s.isbn13 == id).FirstOrDefault();
-            if (authr != null)
+            string name = "";
+            string title = "";
+            var book = db.book.AsNoTracking().Where(s => s.isbn13 == id).FirstOrDefault();
+            if (book != null)
             {
-                h = authr.title;
-                if (authr.auther_id != 0 && authr.auther_id != null)
+                title = book.title;
+                if (book.auther_id != 0 && book.auther_id != null)
                 {
-                    e = db.authers.AsNoTracking().Where(r => r.id == authr.auther_id).FirstOrDefault().name;
+                    name = db.authers.AsNoTracking().Where(r => r.id == book.auther_id).FirstOrDefault().name;
                 }
                 else
                 {
-                    e = "";
+                    name = "";
                 }
             }
             else
-                e = "";
+                name = "";
 
-            return e + "=" + h;
+            return name + "=" + title;
         }
 
         private DataTable Import_To_Grid(string FilePath, string Extension, string isHDR)
@@ -771,30 +762,29 @@ namespace tormeRia.Areas.CP.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult Add(string tit, string auth_sc, DateTime date, string sku, string ordnum, int qty, double amount)
         {
-            var extFinder = sku;
             if (ModelState.IsValid)
             {
-                var book = db.book.AsNoTracking().Where(b => b.isbn13 == extFinder && b.is_delete == false).FirstOrDefault();
+                var book = db.book.AsNoTracking().Where(b => b.isbn13 == sku && b.is_delete == false).FirstOrDefault();
 
                 if (book != null)
                 {
-                    var auther = new Orders();
-                    auther.date = dt;
-                    auther.product = tit;
-                    auther.auther_id = book.auther_id;
-                    auther.sku = sku.Replace("-", "");
-                    auther.order_date = date;
-                    auther.date_created = dt;
-                    auther.is_delete = false;
-                    auther.local_sort_text1 = auth_sc;
-                    auther.order_number = ordnum;
-                    auther.quantity_ordered = qty;
-                    auther.quantity_returned = qty;
-                    auther.quantity_shipped = qty;
-                    auther.total_cost = amount;
-                    auther.total_price = amount;
-                    auther.net_shipped = amount;
-                    db.Orders.Add(auther);
+                    var order = new Orders();
+                    order.date = dt;
+                    order.product = tit;
+                    order.auther_id = book.auther_id;
+                    order.sku = sku.Replace("-", "");
+                    order.order_date = date;
+                    order.date_created = dt;
+                    order.is_delete = false;
+                    order.local_sort_text1 = auth_sc;
+                    order.order_number = ordnum;
+                    order.quantity_ordered = qty;
+                    order.quantity_returned = qty;
+                    order.quantity_shipped = qty;
+                    order.total_cost = amount;
+                    order.total_price = amount;
+                    order.net_shipped = amount;
+                    db.Orders.Add(order);
                     db.Logs.Add(new Logs
                     {
                         AdminID =
@@ -809,15 +799,15 @@ namespace tormeRia.Areas.CP.Controllers
 
 
 
-                    var auttid = Convert.ToInt32(book.auther_id);
-                    var Admin = db.authers.AsNoTracking().Where(w => w.id == auttid).FirstOrDefault();
-                    if (Admin != null)
+                    var autherId = Convert.ToInt32(book.auther_id);
+                    var auther = db.authers.AsNoTracking().Where(w => w.id == autherId).FirstOrDefault();
+                    if (auther != null)
                     {
-                        SendNotification(auttid, Admin.fcm_token, Admin.device_type, "order", auther.sku, "New Order", "A new book has been sold.\n Click “View Details” for more information.", "");
+                        SendNotification(autherId, auther.fcm_token, auther.device_type, "order", order.sku, "New Order", "A new book has been sold.\n Click “View Details” for more information.", "");
                     }
 
 
-                    string earn_order = auther.local_sort_text1;
+                    string earn_order = order.local_sort_text1;
                     string earn_book = book.earnings_scheme;
                     var sc1 = db.scheme_1.FirstOrDefault(s1 => s1.text.Contains(earn_order));
                     int sc1_id = 0;
@@ -827,48 +817,47 @@ namespace tormeRia.Areas.CP.Controllers
                     int sc2_id = 0;
                     if (sc2 != null) { sc2_id = sc2.id; }
 
-                    var earning = db.Earnings.AsNoTracking().FirstOrDefault(er => er.id_scheme_1 == sc1_id && er.id_scheme_2 == sc2_id && er.sku == extFinder);
+                    var earning = db.Earnings.AsNoTracking().FirstOrDefault(er => er.id_scheme_1 == sc1_id && er.id_scheme_2 == sc2_id && er.sku == sku);
 
                     double earn = 0.0;
                     if (earning != null)
                     {
-                        earn = Convert.ToDouble(((earning.value / 100) * auther.total_price));
+                        earn = Convert.ToDouble(((earning.value / 100) * order.total_price));
                     }
 
-                    int m = auther.order_date.Value.Month;
-                    int y1 = auther.order_date.Value.Year;
-                    int y2 = auther.order_date.Value.Year;
+                    int m = order.order_date.Value.Month;
+                    int y1 = order.order_date.Value.Year;
+                    int y2 = order.order_date.Value.Year;
                     int period = 0;
                     if (m > 4 && m < 11)
                     {
                         period = 2;
-                        y2 = auther.order_date.Value.Year;
+                        y2 = order.order_date.Value.Year;
                     }
                     else
                     {
                         period = 1;
                         if (m > 10 || m == 12)
                         {
-                            y1 = auther.order_date.Value.Year;
-                            y2 = auther.order_date.Value.Year + 1;
+                            y1 = order.order_date.Value.Year;
+                            y2 = order.order_date.Value.Year + 1;
                         }
                         else
                         {
-                            y1 = auther.order_date.Value.Year - 1;
-                            y2 = auther.order_date.Value.Year;
+                            y1 = order.order_date.Value.Year - 1;
+                            y2 = order.order_date.Value.Year;
                         }
 
                     }
-                    string dateFleft = db.Periods.FirstOrDefault(p => p.id == period).date_from;
-                    string dateto = db.Periods.FirstOrDefault(p => p.id == period).date_to;
-                    string start1 = y1 + dateFleft;
-                    string end2 = y2 + dateto;
-                    var tr = db.BookTotalForPeriod.AsNoTracking().FirstOrDefault(bt => bt.sku == auther.sku && bt.from_date <= auther.order_date && bt.to_date >= auther.order_date && bt.is_reset == false);
+                    string dateFrom = db.Periods.FirstOrDefault(p => p.id == period).date_from;
+                    string dateTo = db.Periods.FirstOrDefault(p => p.id == period).date_to;
+                    string start1 = y1 + dateFrom;
+                    string end2 = y2 + dateTo;
+                    var tr = db.BookTotalForPeriod.AsNoTracking().FirstOrDefault(bt => bt.sku == order.sku && bt.from_date <= order.order_date && bt.to_date >= order.order_date && bt.is_reset == false);
                     if (tr != null)
                     {
-                        var updateTo = tr;
-                        updateTo.total_earnings = (updateTo.total_earnings + earn);
-                        db.Entry(updateTo).State = System.Data.Entity.EntityState.Modified;
+                        tr.total_earnings += earn;
+                        db.Entry(tr).State = System.Data.Entity.EntityState.Modified;
                         db.SaveChanges();
                     }
                     else
@@ -878,7 +867,7 @@ namespace tormeRia.Areas.CP.Controllers
                         t.from_date = Convert.ToDateTime(start1);
                         t.to_date = Convert.ToDateTime(end2);
                         t.period_id = period;
-                        t.sku = auther.sku;
+                        t.sku = order.sku;
                         t.total_earnings = earn;
 
                         db.BookTotalForPeriod.Add(t);
@@ -908,7 +897,7 @@ namespace tormeRia.Areas.CP.Controllers
                     }
 
                     double val1 = 0;
-                    var books = db.book.AsNoTracking().Where(w => w.auther_id == auther.auther_id && w.is_delete == false).ToList();
+                    var books = db.book.AsNoTracking().Where(w => w.auther_id == order.auther_id && w.is_delete == false).ToList();
                     if (books.Count() > 0)
                     {
                         foreach (var lk in books)
@@ -923,7 +912,7 @@ namespace tormeRia.Areas.CP.Controllers
                             }
                         }
                     }
-                    var s = db.authers.AsNoTracking().Where(q => q.id == auther.auther_id).FirstOrDefault();
+                    var s = db.authers.AsNoTracking().Where(q => q.id == order.auther_id).FirstOrDefault();
                     if (s != null)
                     {
                         s.total_last_period = val1;
@@ -932,15 +921,15 @@ namespace tormeRia.Areas.CP.Controllers
                     }
                     Notifications notif = new Notifications();
                     notif.action = "order";
-                    notif.action_id = auther.id;
-                    notif.auther_id = auttid;
-                    notif.earning = auther.local_sort_text1;
+                    notif.action_id = order.id;
+                    notif.auther_id = autherId;
+                    notif.earning = order.local_sort_text1;
                     notif.is_read = false;
                     notif.price = earn;
                     notif.is_delete = false;
-                    notif.sku = auther.sku;
+                    notif.sku = order.sku;
                     notif.title = "New Order";
-                    notif.order_number = auther.order_number;
+                    notif.order_number = order.order_number;
                     notif.date = dt;
                     db.Notifications.Add(notif);
                     db.SaveChanges();
@@ -961,7 +950,7 @@ namespace tormeRia.Areas.CP.Controllers
         {
             var od = db.Temp_Orders.Where(r => r.local_sort_text1 == null).ToList();
 
-            return View(od.ToList());
+            return View(od);
         }
         public FileContentResult generate2(string Ids)
         {
