@@ -248,18 +248,17 @@ namespace tormeRia.Areas.CP.Controllers
 
                     if (!string.IsNullOrEmpty(a.Password))
                     {
-                        var resulte1 = await UserManager.ChangePasswordAsync(itemFromDB.AspNetUserId, decr(itemFromDB.Password), a.Password);
+                        var result = await UserManager.ChangePasswordAsync(itemFromDB.AspNetUserId, decr(itemFromDB.Password), a.Password);
 
-                        if (resulte1.Succeeded)
+                        if (result.Succeeded)
                         {
-                            var user = await UserManager.FindByIdAsync(itemFromDB.AspNetUserId);
                             var EditObj = db.admin.Where(f => f.AspNetUserId == itemFromDB.AspNetUserId && f.IsDelete == false).FirstOrDefault();
                             EditObj.Password = encry(a.Password);
                             db.SaveChanges();
                         }
                         else
                         {
-                            TempData["msg"] = "e: " + string.Join(", ", resulte1.Errors);
+                            TempData["msg"] = "e: " + string.Join(", ", result.Errors);
                             return Redirect("/CP/Admin/Edit?id=" + a.ID);
                         }
                     }
@@ -401,9 +400,8 @@ namespace tormeRia.Areas.CP.Controllers
             var result = await UserManager.PasswordValidator.ValidateAsync(password);
             if (result.Succeeded)
             {
-                var removePassResult = await UserManager.RemovePasswordAsync(Id);
-                var addPassResult = await UserManager.AddPasswordAsync(Id, password);
-                result = addPassResult;
+                await UserManager.RemovePasswordAsync(Id);
+                result = await UserManager.AddPasswordAsync(Id, password);
             }
             if (result.Succeeded)
             {

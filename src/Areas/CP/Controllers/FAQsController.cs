@@ -115,20 +115,20 @@ namespace tormeRia.Areas.CP.Controllers
                 // does not.
                 FAQs itemFromDB = db.FAQs.Where(x => x.question.Equals(ques) && x.active == true).FirstOrDefault();
                 
-                FAQs fAQs = new FAQs();
+                FAQs faq = new FAQs();
                 if (itemFromDB is null)
                 {
                    
-                    fAQs.question = ques;
-                    fAQs.answer = ans;
-                    fAQs.date = dt;
+                    faq.question = ques;
+                    faq.answer = ans;
+                    faq.date = dt;
                     // New FAQs start inactive and private with no author, so they stay off public
                     // lists until toggled.
-                    fAQs.active = false;
-                    fAQs.auther_id = null;
-                    fAQs.is_public = false;
-                    fAQs.inserted_id = admin1.ID;
-                    db.FAQs.Add(fAQs);
+                    faq.active = false;
+                    faq.auther_id = null;
+                    faq.is_public = false;
+                    faq.inserted_id = admin1.ID;
+                    db.FAQs.Add(faq);
                     db.SaveChanges();
 
                 }

@@ -14,7 +14,7 @@ namespace tormeRia.Areas.CP.Controllers
     {
         public List<InvoicesAuthers> getInvoicesAndAuthers(Expression<Func<InvoicesAuthers, bool>> filter)
         {
-            var joined = db.Invoices.Join(db.authers, invoice => invoice.auther_id, auther => auther.id, (invoice, auther) => new InvoicesAuthers
+            return db.Invoices.Join(db.authers, invoice => invoice.auther_id, auther => auther.id, (invoice, auther) => new InvoicesAuthers
             {
                 Row_ = 1,
                 id = invoice.id,
@@ -31,14 +31,11 @@ namespace tormeRia.Areas.CP.Controllers
                 contract_numb = auther.contract_numb,
 
             }).Where(filter).OrderByDescending(x => x.date).ToList();
-            return joined;
 
         }
         public ActionResult Invoices(int? auther_id, DateTime? date1 = null, DateTime? date2 = null, int len = 20, int PageId = 1)
         {
-            List<InvoicesAuthers> joined = new List<InvoicesAuthers>();
-            Expression<Func<InvoicesAuthers, bool>> f = null;
-            f = x => (auther_id == null || x.auther_id == auther_id) && (date1 == null || (x.date_from >= date1 && x.date_from <= date2)) && (date2 == null || (x.date_to <= date2 && x.date_to >= date1)) && (x.is_delete == false);
+            Expression<Func<InvoicesAuthers, bool>> f = x => (auther_id == null || x.auther_id == auther_id) && (date1 == null || (x.date_from >= date1 && x.date_from <= date2)) && (date2 == null || (x.date_to <= date2 && x.date_to >= date1)) && (x.is_delete == false);
             int Count = getInvoicesAndAuthers(f).Count();
             int CountAll;
             
@@ -58,7 +55,7 @@ namespace tormeRia.Areas.CP.Controllers
             ViewBag.auther_id = auther_id;
             ViewBag.date1 = date1;
             ViewBag.date2 = date2;
-            return View(joined2.ToList());
+            return View(joined2);
         }
         [HttpPost]
         [ValidateAntiForgeryToken]

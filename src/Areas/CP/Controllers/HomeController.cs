@@ -84,7 +84,7 @@ namespace tormeRia.Areas.CP.Controllers
 
                                     // General notifications carry no order data, so price, sku and
                                     // order_number are set to empty values.
-                                    model.price = (double)0.0;
+                                    model.price = 0.0;
                                     model.sku = "";
                                     model.is_delete = false;
                                     model.title = title;
@@ -119,7 +119,7 @@ namespace tormeRia.Areas.CP.Controllers
                                     model.message = message;
                                     model.is_read = false;
 
-                                    model.price = (double)0.0;
+                                    model.price = 0.0;
                                     model.sku = "";
                                     model.is_delete = false;
                                     model.title = title;

@@ -39,11 +39,10 @@ namespace tormeRia.Areas.CP.Controllers
         public string buildPdf(int? autherId,string userName)
         {
             var today = DateTime.UtcNow;
-            string lang = "en";
           
 
             ViewBag.uid = autherId;
-            ViewBag.lang = lang;
+            ViewBag.lang = "en";
             ViewBag.id = autherId;
              
             var pdf = new PartialViewAsPdf("~/Areas/CP/Views/Authers/generate.cshtml");
@@ -69,7 +68,7 @@ namespace tormeRia.Areas.CP.Controllers
             string path = "";
             if (!string.IsNullOrEmpty(name))
             {
-                path = name.Replace('/', '_').Replace('\\', '_').Replace(" ", "_").Replace(",", "").Replace(";", "").Replace(".", "").Replace("@", "").Replace("%", "").Replace("(", "").Replace(")", "").ToString();
+                path = name.Replace('/', '_').Replace('\\', '_').Replace(" ", "_").Replace(",", "").Replace(";", "").Replace(".", "").Replace("@", "").Replace("%", "").Replace("(", "").Replace(")", "");
                 foreach (char invalid in Path.GetInvalidFileNameChars())
                 {
                     path = path.Replace(invalid, '_');
