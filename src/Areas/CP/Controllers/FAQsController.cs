@@ -163,7 +163,7 @@ namespace tormeRia.Areas.CP.Controllers
             }
            
             // Flips active each call; a null active stays null.
-            itemFromDB.active = itemFromDB.active!=null? (!itemFromDB.active): default;
+            itemFromDB.active = !itemFromDB.active;
             db.Logs.Add(new Logs { AdminID = AdminId, TableName = "FAQs", Action = "Edit", TransitionAt = dt, IP = ipAddress });
             db.SaveChanges();
             TempData["msg"] =  "s: Question Activated Successfully";
@@ -183,7 +183,7 @@ namespace tormeRia.Areas.CP.Controllers
             }
 
             // Flips public only; active stays as it is.
-            itemFromDB.is_public = itemFromDB.is_public != null ? (!itemFromDB.is_public) : default;
+            itemFromDB.is_public = !itemFromDB.is_public;
 
 
             db.Logs.Add(new Logs { AdminID = AdminId, TableName = "FAQs", Action = "Edit", TransitionAt = dt, IP = ipAddress });

@@ -106,11 +106,7 @@ namespace tormeRia.Areas.CP.Controllers
                                     msg.type = 1;
                                     msg.deleted = false;
                                     db.Messages.Add(msg);
-                                    var auther_id = auther.id;
-                                    // Re-reads the same author by id just to pass its token and
-                                    // device type to the push.
-                                    var row = db.authers.Where(a1 => a1.id == auther_id).FirstOrDefault();
-                                    SendNotification(row.id, row.fcm_token, row.device_type == null ? "ios" : row.device_type, "general", row.id.ToString(), title, message, "");
+                                    SendNotification(auther.id, auther.fcm_token, auther.device_type == null ? "ios" : auther.device_type, "general", auther.id.ToString(), title, message, "");
 
                                     Notifications model = new Notifications();
                                     model.action = "general";
